@@ -1,0 +1,12 @@
+namespace Fungus
+{
+
+
+/// Dialog input listener interface.
+
+public interface IDialogInputListener
+{
+
+    void OnNextLineEvent();
+}
+}

@@ -1,0 +1,9 @@
+namespace MIDALIN.Backend
+{
+    public enum WeaponReach
+    {
+        Short,
+        Long,
+        Ranged
+    }
+}
