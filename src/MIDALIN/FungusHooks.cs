@@ -463,7 +463,7 @@ namespace MIDALIN
 		{
 			// Only the player's weapon category picks the attack sound; any category not listed
 			// here plays nothing.
-			if(player.Weapon.Category.Type == WeaponType.None)
+			if(player.Weapon.Category.Type == WeaponType.Slash)
 				AudioClipManager.Play(SoundSource.SFX, "attack_slash");
 			else if(player.Weapon.Category.Type == WeaponType.Blunt)
 				AudioClipManager.Play(SoundSource.SFX, "attack_blunt");

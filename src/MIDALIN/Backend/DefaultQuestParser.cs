@@ -129,6 +129,18 @@ namespace MIDALIN.Backend
         {
         }
 
+        public override Situation DeepParse(StreamReader r)
+        {
+            reader = r;
+            return DeepParse();
+        }
+
+        public override Quest ShallowParse(StreamReader r)
+        {
+            reader = r;
+            return ShallowParse();
+        }
+
 
         /// <summary>
         /// Builds the full playable graph and returns the quest's first situation. It works in two
@@ -572,7 +584,7 @@ namespace MIDALIN.Backend
                 throw new Exception("Error while fetching commands. (ID: " + commandId + ")");
             }
 
-            if (command.Type == Command.CommandType.Int)
+            if (command.Type == Command.CommandType.Integer)
             {
                 actions.Add(labelId, new IntEvent(Ref.RefList[command.Id], int.Parse(data["rhs"])));
             }
@@ -735,7 +747,7 @@ namespace MIDALIN.Backend
                     throw new System.Exception("Error while fetching commands. (ID: " + commandId + ")");
                 }
 
-                if (command.Type == Command.CommandType.Int)
+                if (command.Type == Command.CommandType.Integer)
                 {
                     IntAction.Operator op;
                     switch (int.Parse(data["operator"]))
@@ -804,7 +816,7 @@ namespace MIDALIN.Backend
                     throw new System.Exception("Error while fetching commands. (ID: " + commandId + ")");
                 }
 
-                if (command.Type == Command.CommandType.Int)
+                if (command.Type == Command.CommandType.Integer)
                 {
                     IntCheck.Operator op;
                     switch (int.Parse(data["operator"]))

@@ -1,0 +1,7 @@
+namespace MIDALIN.Backend {
+    /// <summary>
+    /// Criteria for QuestManager.FilterQuests.
+    /// </summary>
+    public class QuestFilter {
+    }
+}
