@@ -14,7 +14,8 @@ namespace MIDALIN
 	/// </summary>
 	[RequireComponent(typeof(QuestManager))] public class GameManager : MonoBehaviour
 										{
-		public static readonly string JOLURL = "http://www.game-server.example/jqs/";
+		/// The leaderboard server: the GAME_SERVER_URL setting, else the game's own address.
+		public static readonly string JOLURL = System.Environment.GetEnvironmentVariable ("GAME_SERVER_URL") ?? "http://www.game-server.example/jqs/";
 
 		public GraphicRaycaster graphicRaycaster;
 
@@ -633,8 +634,8 @@ namespace MIDALIN
 			Ref.RefList.Add (16, new Ref (() => player.Loyalty, (object v) => player.Loyalty = (int)v) { Label = "Honor" });
 			Ref.RefList.Add (17, new Ref (() => player.Morality, (object v) => player.Morality = (int)v) { Label = "Morality" });
 			Ref.RefList.Add (18, new Ref (() => player.Renown, (object v) => player.Renown = (int)v) { Label = "Renown" });
-			Ref.RefList.Add (19, new Ref (() => player.CE_Race, (object v) => player.RaceIndex = (int)v) { Label = "Race" });
-			Ref.RefList.Add (20, new Ref (() => player.CE_Background, (object v) => player.BackgroundIndex = (int)v) { Label = "Class" });
+			Ref.RefList.Add (19, new Ref (() => player.CE_Race, (object v) => player.RaceIndex = v is CustomEnum ? ((CustomEnum)v).SelectedValue : (int)v) { Label = "Race" });
+			Ref.RefList.Add (20, new Ref (() => player.CE_Background, (object v) => player.BackgroundIndex = v is CustomEnum ? ((CustomEnum)v).SelectedValue : (int)v) { Label = "Class" });
 			Ref.RefList.Add (21, new Ref (() => { throw new Ref.RefException (); }, (object v) => titleManager.RegisterTitle ((string)v)) { Label = "Gain Title" });
 			Ref.RefList.Add (22, new Ref (() => { throw new Ref.RefException (); }, (object v) => {
 				// This day is provisional. Display restamps every pending article with the day
@@ -660,7 +661,7 @@ namespace MIDALIN
 				}
 				return RNG;
 			}, (object v) => { throw new Ref.RefException (); }) { Label = "Random" });
-			Ref.RefList.Add (26, new Ref (() => player.Gender, (object v) => player.GenderIndex = (int)v) { Label = "Gender" });
+			Ref.RefList.Add (26, new Ref (() => player.Gender, (object v) => player.GenderIndex = v is CustomEnum ? ((CustomEnum)v).SelectedValue : (int)v) { Label = "Gender" });
 			Ref.RefList.Add (27, new Ref (null, (object v) => this.OnPlayerReceivingDamage ((int)v, Entity.AEntity.DamageType.MAGIC)) { Label = "Magic Damage" });
 			Ref.RefList.Add (28, new Ref (null, (object v) => this.OnPlayerReceivingDamage ((int)v, Entity.AEntity.DamageType.TRAP)) { Label = "Trap Damage" });
 			Ref.RefList.Add (36, new Ref (null, (object v) => this.OnPlayerReceivingDamage ((int)v, Entity.AEntity.DamageType.FIGHT)) { Label = "Fight Damage" });

@@ -59,6 +59,13 @@ namespace UnityEngine
             World.MarkForDestroy(obj);
         }
 
+        /// Destroys at once, not at the end of the frame.
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj == null) return;
+            World.DestroyNow(obj);
+        }
+
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
@@ -78,6 +85,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         bool activeSelfValue = true;
         internal bool inScene;
+        /// A prefab: an asset outside the scene, whose components never wake; its clones do.
+        internal bool isAsset;
 
         public GameObject() : this("New Game Object") { }
 
@@ -102,7 +111,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!activeSelfValue || destroyed) return false;
+                if (!activeSelfValue || destroyed || isAsset) return false;
                 Transform p = transform.parent;
                 return p == null || p.gameObject.activeInHierarchy;
             }
@@ -155,6 +164,8 @@ namespace UnityEngine
                 c = AddComponent(type);
             return c;
         }
+
+        public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>()
         {
@@ -313,7 +324,7 @@ namespace UnityEngine
                 Transform next = t.children.FirstOrDefault(c => c.gameObject.name == part && !c.gameObject.destroyed);
                 if (next == null)
                 {
-                    GameObject blank = new GameObject(part);
+                    GameObject blank = new GameObject(part, t.gameObject.inScene) { isAsset = t.gameObject.isAsset };
                     blank.transform.SetParent(t, false);
                     next = blank.transform;
                 }

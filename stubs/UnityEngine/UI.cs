@@ -47,10 +47,14 @@ namespace UnityEngine.EventSystems
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
 
-    public class EventSystem
+    public class EventSystem : Behaviour
     {
         static EventSystem instance;
-        public static EventSystem current { get { return instance ?? (instance = new EventSystem()); } set { instance = value; } }
+        public static EventSystem current
+        {
+            get { return instance != null ? instance : (instance = new GameObject("EventSystem").AddComponent<EventSystem>()); }
+            set { instance = value; }
+        }
 
         public GameObject currentSelectedGameObject { get; private set; }
 

@@ -90,6 +90,9 @@ namespace UnityEngineStandIn
         public static void SetMouse(float x, float y, int? button) { Input.SetMouse(x, y, button); }
         public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
 
+        /// A prefab: an asset outside the scene, for Instantiate to copy into it.
+        public static GameObject Prefab(string name) { return new GameObject(name, false) { isAsset = true }; }
+
         /// Runs one frame: Start, Update, coroutines, LateUpdate, end of frame, destruction.
         public static void Frame()
         {
@@ -234,7 +237,7 @@ namespace UnityEngineStandIn
             }
         }
 
-        static void DestroyNow(Object o)
+        internal static void DestroyNow(Object o)
         {
             if (o.destroyed) return;
             if (o is GameObject go)

@@ -13,7 +13,7 @@ namespace MIDALIN.Entity {
 	 */
 	public class Player : AEntity {
 		public const int BalancedBarLimit = 30;
-		public const int RenownDivisor = 10;
+		public const int RenownDivisor = 100;
 		public const int RenownBarLimit = 30;
 		public const int HPPerPower = 5;
 		public const int DamagePerPower = 2;

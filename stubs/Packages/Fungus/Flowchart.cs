@@ -1,11 +1,15 @@
 // Stand-in for the Fungus package (the rest of its enums are in src/Fungus): a Flowchart with named
 // blocks and variables; a Block runs its commands in order, at once; SetText sets its target's
 // Text, MoveTo/RotateTo/ScaleTo set the target transform at once, SetAnimBool sets the animator's
-// bool, Comment holds its text; a message runs the blocks that listen for it.
+// bool, Comment holds its text, InvokeEvent calls what the scene put in its event; a message runs the
+// blocks that listen for it, and a block marked to run at game start runs at the end of the first
+// frame.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Fungus
@@ -13,6 +17,12 @@ namespace Fungus
     public class Flowchart : MonoBehaviour
     {
         readonly List<Variable> variables = new List<Variable>();
+
+        IEnumerator Start()
+        {
+            yield return new WaitForEndOfFrame();
+            foreach (Block b in GetComponentsInOwnObject<Block>().Where(b => b.executeOnStart).ToList()) b.Execute();
+        }
 
         public Block FindBlock(string blockName)
         {
@@ -71,6 +81,8 @@ namespace Fungus
         public string blockName = string.Empty;
         /// The message that runs this block (its "Message Received" event handler), if any.
         public string message;
+        /// Runs when the game starts (its "Game Started" event handler).
+        public bool executeOnStart;
         public List<Command> commandList = new List<Command>();
 
         public void Execute() { Execute(0, null); }
@@ -92,6 +104,13 @@ namespace Fungus
     {
         public string commenterName = string.Empty;
         public string commentText = string.Empty;
+    }
+
+    public class InvokeEvent : Command
+    {
+        public UnityEvent staticEvent = new UnityEvent();
+
+        public override void OnEnter() { staticEvent.Invoke(); }
     }
 
     public class SetText : Command

@@ -1,0 +1,87 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Host;
+using MIDALIN;
+using UnityEngine;
+using UnityEngineStandIn;
+using Object = UnityEngine.Object;
+
+namespace Tests
+{
+    /// The game scene as the host loads it, behind the Steam check: BuildManager is removed before
+    /// the first frame. Each game starts from fresh statics and an empty save folder.
+    public class Play
+    {
+        public readonly Commands Commands = new Commands();
+        public readonly string SaveFolder;
+
+        public Play(string saveFolder = null)
+        {
+            ResetStatics();
+            World.Reset();
+            World.Quiet = true;
+            SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(SaveFolder);
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", SaveFolder);
+            UnityEngine.Random.InitState(7);
+            Scene.Register();
+            World.LoadScene(Scene.Game);
+            Object.DestroyImmediate(Object.FindObjectsOfType(typeof(BuildManager)).Cast<BuildManager>().Single());
+            World.Frame();
+            World.Frame();
+        }
+
+        /// The statics of the game's types as they were when the tests began, as a new process has them.
+        static void ResetStatics()
+        {
+            foreach (Saved s in saved)
+            {
+                if (!s.Field.IsInitOnly) s.Field.SetValue(null, s.Value);
+                if (s.Value is IDictionary d) { d.Clear(); foreach (DictionaryEntry e in (ArrayList)s.Contents) d.Add(e.Key, e.Value); }
+                else if (s.Value is Array a) Array.Copy((Array)s.Contents, a, a.Length);
+                else if (s.Value is IList l) { l.Clear(); foreach (object x in (ArrayList)s.Contents) l.Add(x); }
+            }
+        }
+
+        class Saved { public FieldInfo Field; public object Value, Contents; }
+
+        static readonly List<Saved> saved = new List<Saved>();
+
+        [ModuleInitializer]
+        internal static void SaveStatics()
+        {
+            var types = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                .Concat(new[] { typeof(MIDALIN.Backend.StagedAction<MIDALIN.Backend.IntAction>), typeof(MIDALIN.Backend.StagedAction<MIDALIN.Backend.EnumAction>) });
+            foreach (Type t in types)
+            {
+                RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsLiteral) continue;
+                    object v = f.GetValue(null);
+                    object contents = v is IDictionary d ? new ArrayList(d.Cast<DictionaryEntry>().ToList())
+                        : v is Array a ? a.Clone() : v is IList l ? new ArrayList(l) : (object)null;
+                    saved.Add(new Saved { Field = f, Value = v, Contents = contents });
+                }
+            }
+        }
+
+        public string Do(params string[] lines)
+        {
+            string output = string.Empty;
+            foreach (string line in lines) output += Commands.Execute(line);
+            return output;
+        }
+
+        public string Show(string path) { return Commands.Show(path); }
+
+        public T Get<T>(string path) where T : Component { return World.Find(path).GetComponent<T>(); }
+
+        public GameManager GameManager { get { return Get<GameManager>("GameManager"); } }
+    }
+}
