@@ -6,6 +6,7 @@ using MIDALIN;
 using MIDALIN.Backend;
 using MIDALIN.GUI;
 using MIDALIN.Proxy;
+using Lean;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -498,14 +499,66 @@ namespace Host
             options.Transparency_Slider = C<Slider>(o + "Transparency");
             options.CameraMov_Toggle = C<Toggle>(o + "CameraMovement");
             options.OptLights_Toggle = C<Toggle>(o + "Lights");
+            options.SSAO_Toggle.isOn = options.PostProc_Toggle.isOn = options.OptLights_Toggle.isOn = options.CameraMov_Toggle.isOn = true;
+            options.SFX_Level.value = options.BGM_Level.value = options.Ambient_Level.value = options.Transparency_Slider.value = 1f;
             options.OptionalLights = Many(2, i => { GameObject l = Go("World/Lights/Optional" + i); l.GetComponent<Light>(); return l; });
             options.TransparentControls = new[] { gm.opt0, gm.opt1, gm.opt2, gm.opt3 }.Select(b => b.GetComponent<HoverChangeTransparency>()).ToArray();
             options.LanguageButtons = Enum.GetNames(typeof(Language)).Select(l => C<Button>(o + "Languages/" + l)).ToArray();
+            // The scene's own listeners: the audio controls drive the audio sources, and each
+            // language button also switches the localised texts, images and sounds.
+            AudioSource sfx = C<AudioSource>("AudioSFX"), bgm = C<AudioSource>("AudioBGM"), ambient = C<AudioSource>("AudioAmbient");
+            options.SFX_Level.onValueChanged.AddListener(v => sfx.volume = v);
+            options.SFX_Mute.onValueChanged.AddListener(v => sfx.mute = v);
+            options.BGM_Level.onValueChanged.AddListener(v => bgm.volume = v);
+            options.BGM_Mute.onValueChanged.AddListener(v => bgm.mute = v);
+            options.Ambient_Level.onValueChanged.AddListener(v => ambient.volume = v);
+            options.Ambient_Mute.onValueChanged.AddListener(v => ambient.mute = v);
+            string[] leanNames = { "English", "Italian", "German", "French", "Spanish", "Portuguese", "Polish", "Russian" };
+            for (int i = 0; i < options.LanguageButtons.Length; i++)
+            {
+                string language = leanNames[i];
+                options.LanguageButtons[i].onClick.AddListener(() => LeanLocalization.SetLanguage(language));
+            }
+            BuildLocalized(leanNames);
             options.MainCamera = Go("Cameras/Main");
             options.MainZoomCamera = Go("Cameras/MainZoom");
             options.CharacterCamera = Go("Cameras/Character");
             options.InnCamera = Go("Cameras/Inn");
             options.MapCamera = Go("Cameras/Map");
+        }
+
+        static void BuildLocalized(string[] languages)
+        {
+            Go("LeanLocalization").AddComponent<LeanLocalization>();
+            LeanLocalization.Phrases.Clear();
+            string[] titles = { "The Quest Board", "La bacheca delle missioni", "Das Auftragsbrett", "Le tableau des quêtes", "El tablón de misiones", "O quadro de missões", "Tablica zadań", "Доска заданий" };
+            LeanLocalization.Phrases.Add(Phrase("MenuTitle", languages, i => new LeanTranslation { Text = titles[i] }));
+            LeanLocalization.Phrases.Add(Phrase("Flag", languages, i => new LeanTranslation { Object = new Sprite { name = "flag_" + languages[i] } }));
+            LeanLocalization.Phrases.Add(Phrase("InnSign", languages, i => new LeanTranslation { Object = new Sprite { name = "sign_" + languages[i] } }));
+            LeanLocalization.Phrases.Add(Phrase("Greeting", languages, i => new LeanTranslation { Object = new AudioClip { name = "greeting_" + languages[i] } }));
+            Localized<LeanLocalizedText>("Canvas/Menu/Title", "MenuTitle");
+            Localized<LeanLocalizedImage>("Canvas/Options/Flag", "Flag");
+            Localized<LeanLocalizedSpriteRenderer>("World/InnSign", "InnSign");
+            Localized<LeanLocalizedAudioSource>("World/Innkeeper", "Greeting");
+        }
+
+        static LeanPhrase Phrase(string name, string[] languages, Func<int, LeanTranslation> translation)
+        {
+            var phrase = new LeanPhrase { Name = name };
+            for (int i = 0; i < languages.Length; i++)
+            {
+                LeanTranslation t = translation(i);
+                t.Language = languages[i];
+                phrase.Translations.Add(t);
+            }
+            return phrase;
+        }
+
+        static void Localized<T>(string path, string phrase) where T : LeanLocalizedBehaviour
+        {
+            GameObject go = Holder(path);
+            go.AddComponent<T>().PhraseName = phrase;
+            go.SetActive(true);
         }
 
         static void WireStats(StatsManager stats, CharacterController charCtrl, CharacterMouseInteraction preview)

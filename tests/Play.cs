@@ -80,6 +80,36 @@ namespace Tests
 
         public string Show(string path) { return Commands.Show(path); }
 
+        /// A new adventurer in the profile slot, as the main menu and character creation make one.
+        public void NewCharacter(int slot = 0, string attribute = "POW")
+        {
+            Do("call GameManager GameManager.SelectProfile " + slot,
+                "call GameManager GameManager.ResetGame",
+                "call GameManager GameManager.RenewPlayer",
+                "call GameManager FungusHooks.ResetSystem",
+                "call Character ShopController.ResetShop",
+                "call GameManager TitleManager.ResetTitles",
+                "call GameManager Bulletin.ResetBulletin",
+                "call GameManager Diary.Reset",
+                "call GameManager TutorialManager.Reset",
+                "call Character CharacterController.Reset",
+                "call Character CharacterController.Spawn",
+                "call Character CharacterController.SetBackground 0",
+                "call Character CharacterController.SetChoosenAttribute " + attribute);
+        }
+
+        /// Starts the quest of that title through the console's index, and returns it.
+        public MIDALIN.Backend.Quest StartQuest(string title)
+        {
+            var quests = Get<MIDALIN.Backend.QuestManager>("GameManager").QuestList();
+            int index = quests.FindIndex(q => q.Title == title);
+            Do("call GameManager GameManager.StartQuest " + index);
+            return quests[index];
+        }
+
+        /// Clicks an option of the quest canvas and waits for it to be taken.
+        public string Choose(int option) { return Do("click Canvas/Quest/Options/opt" + option, "wait 0.5"); }
+
         public T Get<T>(string path) where T : Component { return World.Find(path).GetComponent<T>(); }
 
         public GameManager GameManager { get { return Get<GameManager>("GameManager"); } }

@@ -153,6 +153,8 @@ namespace UnityEngine
         public static bool fullScreen { get; set; } = true;
 
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+
+        internal static void Reset() { SetResolution(1920, 1080, true); }
     }
 
     public static class QualitySettings
@@ -162,6 +164,8 @@ namespace UnityEngine
         public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index) { level = index; }
         public static int antiAliasing { get; set; }
+
+        internal static void Reset() { level = 3; antiAliasing = 0; }
     }
 
     public static class RenderSettings

@@ -49,6 +49,8 @@ namespace UnityEngineStandIn
             LoadedScene = -1;
             Time.Reset();
             Input.Clear();
+            Screen.Reset();
+            QualitySettings.Reset();
             UnityEngine.EventSystems.EventSystem.current = null;
         }
 

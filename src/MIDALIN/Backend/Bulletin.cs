@@ -131,15 +131,15 @@ namespace MIDALIN.Backend {
                 text = Locale._("Missing Text") + System.Environment.NewLine + Locale._("Missing Text");
             }
 
-            // The text is expected as a header line, a newline, then the body. The +2 and +3
-            // offsets assume a two-character newline, and with no newline IndexOf returns -1 and
-            // Substring throws.
+            // The text is expected as a header line, a newline, then the body. With no newline
+            // IndexOf returns -1 and Substring throws.
             var endOfFirstLine = text.IndexOf(System.Environment.NewLine);
+            var startOfBody = endOfFirstLine + System.Environment.NewLine.Length;
             header.text = text.Substring(0, endOfFirstLine);
             // The first body character becomes the drop cap and the description starts after it,
             // so the body must have at least one character.
-            ApplyDropcap( text.Substring(endOfFirstLine+2, 1).ToUpper().ToCharArray()[0] ); //Okay yes, that's possibly an array of 1 ... nvm
-            description.text = text.Substring(endOfFirstLine+3);
+            ApplyDropcap( text.Substring(startOfBody, 1).ToUpper().ToCharArray()[0] ); //Okay yes, that's possibly an array of 1 ... nvm
+            description.text = text.Substring(startOfBody+1);
 
             articles[i].Read = true;
         }

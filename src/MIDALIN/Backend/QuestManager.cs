@@ -143,6 +143,7 @@ namespace MIDALIN.Backend
    
         public void LoadQuests() {
             IQuestBuilder builder = (IQuestBuilder)Activator.CreateInstance(_questBuilderType);
+            builder.CurrentLanguage = Locale.CurrentLanguage;
             questList = builder.FetchShallowQuests();
         }
 
@@ -306,6 +307,7 @@ namespace MIDALIN.Backend
 
         public Quest RestartQuest(Guid guid) {
             IQuestBuilder builder = (IQuestBuilder)Activator.CreateInstance(_questBuilderType);
+            builder.CurrentLanguage = Locale.CurrentLanguage;
             // Fetching replaces every quest object in questList, along with the states they held,
             // before the build.
             this.questList = builder.FetchShallowQuests();
