@@ -21,7 +21,7 @@ namespace Host
         /// Runs one command line and then a frame; returns what it prints.
         public string Execute(string line)
         {
-            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = Words(line);
             if (words.Length == 0) return string.Empty;
             string output = string.Empty;
             switch (words[0])
@@ -39,6 +39,13 @@ namespace Host
             }
             World.Frame();
             return output;
+        }
+
+        /// The words of a line; a word in double quotes may hold spaces, as object names do.
+        static string[] Words(string line)
+        {
+            return System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|(\\S+)")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
         }
 
         static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }

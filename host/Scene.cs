@@ -143,8 +143,16 @@ namespace Host
             AddBlock(main, "SetAttributes", SetText(main, "Canvas/Creation/Attributes/Power"),
                 SetText(main, "Canvas/Creation/Attributes/Wit"), SetText(main, "Canvas/Creation/Attributes/Cunning"));
             Flowchart equip = NewFlowchart("EquipFlowchart");
-            foreach (string error in new[] { "error armor", "error weapon", "error shield", "error gold", "error encumbrance" })
-                AddBlock(equip, error, SetText(equip, "Canvas/Shop/Error"));
+            var errors = new[] {
+                new[] { "error armor", "You cannot wear this armour." }, new[] { "error weapon", "You cannot wield this weapon." },
+                new[] { "error shield", "You cannot carry this shield." }, new[] { "error gold", "You have too little gold." },
+                new[] { "error encumbrance", "This weapon and a shield cannot go together." } };
+            foreach (string[] error in errors)
+            {
+                SetText message = SetText(equip, "Canvas/Shop/Error");
+                message.text = new StringData(error[1]);
+                AddBlock(equip, error[0], message);
+            }
             Flowchart tmp = NewFlowchart("TmpUtils");
             AddBlock(tmp, "TestShake");
 
@@ -191,6 +199,7 @@ namespace Host
             WireHooks(hooks, quest, utils);
             console.input = C<InputField>("Canvas/Console/Input");
             console.output = C<InputField>("Canvas/Console/Output");
+            console.input.onEndEdit.AddListener(text => console.SendCommand());
             WireCharacter(charCtrl, main, preview);
             WireShop(shop, equip);
             WirePopup(popup);
@@ -340,7 +349,17 @@ namespace Host
             gm.TogNewBackground = C<ToggleGroup>("Canvas/CommonerSkill/Backgrounds");
             gm.TogNewBackground.allowSwitchOff = true;
             for (int bg = 1; bg < Background.Backgrounds.Length; bg++)
-                C<Toggle>("Canvas/CommonerSkill/Backgrounds/" + bg).group = gm.TogNewBackground;
+            {
+                Toggle toggle = C<Toggle>("Canvas/CommonerSkill/Backgrounds/" + bg);
+                toggle.group = gm.TogNewBackground;
+                int choice = bg;
+                toggle.onValueChanged.AddListener(on =>
+                {
+                    if (!on) return;
+                    gm.BtnComSkillDone.interactable = true;
+                    gm.SetCommSkillSelectedBgDescription(choice);
+                });
+            }
             gm.CommBgDescr = Txt("Canvas/CommonerSkill/Description");
 
             gm.RetirementQuestCompleted = Txt("Canvas/Retirement/Completed");
@@ -587,7 +606,7 @@ namespace Host
             stats.playerPreview = Go("Cameras/Preview", false);
             stats.cameraInteractionScript = preview;
             stats.charCtrl = charCtrl;
-            Go(s.TrimEnd('/'), false);
+
         }
 
         static GameObject Unlock(string path)
@@ -718,6 +737,8 @@ namespace Host
             }
             shop.TrinketPotionColorChanger = ColorChanger("World/ItemColors", 2);
             shop.PotionTrinketMaterials = new[] { new Material { name = "ItemColor" } };
+            C<Image>(s + "Variants/Carousel/element", false);
+            C<Image>(s + "Skins/Carousel/element", false);
             shop.VariantsContainer = Go(s + "Variants", false);
             shop.PreviousVariant = C<Button>(s + "Variants/Previous");
             shop.NextVariant = C<Button>(s + "Variants/Next");
@@ -757,7 +778,7 @@ namespace Host
             guide.TxtTitle = Txt(g + "Entry/Title");
             guide.TxtDescription = Txt(g + "Entry/Description");
             guide.HeaderImage = C<Image>(g + "Entry/Image", false);
-            Go(g.TrimEnd('/'), false);
+
         }
     }
 }

@@ -1382,7 +1382,7 @@ public class ShopController : MonoBehaviour
 			ResetShieldPrices();
 
 			// If player has weapon and weapon doesn't allow shield, unequip the weapon
-			if (charCtrl.CurrentWeapon != Weapon.Unarmed && !charCtrl.CurrentWeapon.Category.AllowShield) {
+			if (charCtrl.CurrentWeapon.Category != null && charCtrl.CurrentWeapon != Weapon.Unarmed && !charCtrl.CurrentWeapon.Category.AllowShield) {
 				flo_equip.ExecuteBlock ("error encumbrance");
 				weapButtons[charCtrl.CurrentWeapon.Category.ID].transform.FindChild ("Text (1)")
 					.GetComponent<Text> ().text = Locale._(string.Empty);
