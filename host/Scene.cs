@@ -263,8 +263,11 @@ namespace Host
             Flowchart f = NewFlowchart("QuestFlowchart");
             GameObject camera = Go("Cameras/Main");
             AddBlock(f, "GoToLocation", Tween<MoveTo>(f, camera), Tween<RotateTo>(f, camera), AnimBool(f, camera.GetComponent<Animator>(), "moving"));
-            foreach (string message in new[] { "Dead", "QuestSucceeded", "QuestFailed", "EndGame", "ValidateName" })
+            foreach (string message in new[] { "Dead", "QuestSucceeded", "QuestFailed", "ValidateName" })
                 OnMessage(f, message);
+            SetText end = SetText(f, "Canvas/EndGame/Text");
+            end.text = new StringData("The board is empty: no quest is left for you.");
+            OnMessage(f, "EndGame").commandList.Add(end);
             return f;
         }
 

@@ -931,9 +931,7 @@ public class CharacterController : MonoBehaviour {
 		backgroundIndex = 0;
 		SetChoosenAttribute(Attrib.NONE);
 		CurrentArmor = Armor.Unarmored;
-		// This leaves a Weapon with no category rather than Unarmed. SetAnimator and Serialize
-		// treat a null Category as unarmed.
-		CurrentWeapon = new Weapon();
+		CurrentWeapon = Weapon.Unarmed;
 		shieldIndex = null;
 		trinketIndex = null;
 		potionIndex.Clear();

@@ -1382,7 +1382,7 @@ public class ShopController : MonoBehaviour
 			ResetShieldPrices();
 
 			// If player has weapon and weapon doesn't allow shield, unequip the weapon
-			if (charCtrl.CurrentWeapon.Category != null && charCtrl.CurrentWeapon != Weapon.Unarmed && !charCtrl.CurrentWeapon.Category.AllowShield) {
+			if (charCtrl.CurrentWeapon != Weapon.Unarmed && !charCtrl.CurrentWeapon.Category.AllowShield) {
 				flo_equip.ExecuteBlock ("error encumbrance");
 				weapButtons[charCtrl.CurrentWeapon.Category.ID].transform.FindChild ("Text (1)")
 					.GetComponent<Text> ().text = Locale._(string.Empty);
@@ -2221,7 +2221,7 @@ public class ShopController : MonoBehaviour
 		foreach (int id in boughtWeapSkin) {
 			result ["weapon_s"] [counter++] = new JSONData (id);
 		}
-		if (charCtrl.CurrentWeapon != null && charCtrl.CurrentWeapon.Category != null && charCtrl.CurrentWeapon != Weapon.Unarmed) {
+		if (charCtrl.CurrentWeapon != null && charCtrl.CurrentWeapon != Weapon.Unarmed) {
 			result ["eq_weapon_v"] = new JSONData (charCtrl.CurrentWeapon.Variant.ID);
 			// An equipped item with no skin is stored under the reserved -ID-1 key, the same one
 			// Buy records for a base-look purchase. A variant of 7 with no skin is saved as -8.

@@ -46,6 +46,7 @@ namespace UnityEngine.EventSystems
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
+    public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
 
     public class EventSystem : Behaviour
     {
@@ -59,6 +60,14 @@ namespace UnityEngine.EventSystems
         public GameObject currentSelectedGameObject { get; private set; }
 
         public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData()); }
+
+        /// The input module's part: Return or Enter submits the selected object.
+        internal void Submit()
+        {
+            GameObject selected = currentSelectedGameObject;
+            if (selected == null || !selected.activeInHierarchy) return;
+            foreach (ISubmitHandler h in selected.GetComponents<ISubmitHandler>()) h.OnSubmit(new BaseEventData());
+        }
 
         public void SetSelectedGameObject(GameObject selected, BaseEventData data)
         {
@@ -115,7 +124,7 @@ namespace UnityEngine.UI
         public virtual void Select() { EventSystem.current.SetSelectedGameObject(gameObject); }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         ButtonClickedEvent clicked = new ButtonClickedEvent();
@@ -125,6 +134,8 @@ namespace UnityEngine.UI
         {
             if (interactable && enabled && gameObject.activeInHierarchy) onClick.Invoke();
         }
+
+        public void OnSubmit(BaseEventData eventData) { OnPointerClick(null); }
     }
 
     public class ToggleGroup : Behaviour

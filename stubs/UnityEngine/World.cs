@@ -109,6 +109,7 @@ namespace UnityEngineStandIn
                         b.started = true;
                         SendMessageTo(b, "Start");
                     }
+                if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) UnityEngine.EventSystems.EventSystem.current.Submit();
                 foreach (Behaviour b in ActiveBehaviours())
                     if (b.started && b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) SendMessageTo(b, "Update");
                 RunCoroutines(false);

@@ -174,11 +174,13 @@ namespace MIDALIN.Entity {
 
 		private static bool Reaches(int pre, int value, int threshold) { return pre < threshold && value >= threshold; }
 
-		/// <summary>The relations a new adventurer of the background starts with; they unlock nothing.</summary>
+		/// <summary>The relations a new adventurer of the background starts with; they unlock nothing
+		/// and are no change for the next recap.</summary>
 		public void SetBackgroundBaseRelations(int background) {
 			for (int i = 0; i < relations.Length; i++) {
 				relations[i] = initialRelation + Background.BaseRelations[background, i] + relationBoost + Modifiers.RelationBoost;
 			}
+			lastSocials = Socials();
 		}
 
 		private int[] Socials() {
