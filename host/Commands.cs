@@ -64,7 +64,10 @@ namespace Host
             for (Transform t = go.transform; t != null; t = t.parent)
                 if (t.gameObject.GetComponents<GraphicRaycaster>().Any(r => !r.enabled)) return;
             foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>())
-                h.OnPointerClick(new PointerEventData());
+            {
+                try { h.OnPointerClick(new PointerEventData()); }
+                catch (Exception e) { World.LogException(e, "click " + go.name); }
+            }
         }
 
         static void Set(GameObject go, string value)

@@ -467,11 +467,11 @@ namespace Host
             leaderboard.renTooltip = Txt("Canvas/Leaderboard/Entry/Reputations/Renown");
             leaderboard.renBar = Go("Canvas/Leaderboard/Entry/Reputations/RenownBar");
             leaderboard.renLevel = Txt("Canvas/Leaderboard/Entry/Reputations/RenownLevel");
-            leaderboard.famBar = Go("Canvas/Leaderboard/Entry/Reputations/FameBar");
+            leaderboard.famBar = Bar("Canvas/Leaderboard/Entry/Reputations/FameBar");
             leaderboard.morTooltip = Txt("Canvas/Leaderboard/Entry/Reputations/Morality");
-            leaderboard.morBar = Go("Canvas/Leaderboard/Entry/Reputations/MoralityBar");
+            leaderboard.morBar = Bar("Canvas/Leaderboard/Entry/Reputations/MoralityBar");
             leaderboard.honTooltip = Txt("Canvas/Leaderboard/Entry/Reputations/Honor");
-            leaderboard.honBar = Go("Canvas/Leaderboard/Entry/Reputations/HonorBar");
+            leaderboard.honBar = Bar("Canvas/Leaderboard/Entry/Reputations/HonorBar");
             leaderboard.gold = Txt("Canvas/Leaderboard/Entry/Reputations/Gold");
             leaderboard.days = Txt("Canvas/Leaderboard/Entry/Reputations/Days");
             leaderboard.SteamUserBtn = C<Button>("Canvas/Leaderboard/Entry/SteamUser", false);
@@ -501,6 +501,18 @@ namespace Host
             memorial.charCtrl = charCtrl;
             memorial.charaName = C<InputField>("Canvas/Death/Name");
             memorial.BtnsToValidate = new[] { C<Button>("Canvas/Death/Remember") };
+        }
+
+        /// A reputation bar, green above zero and red below.
+        static GameObject Bar(string path)
+        {
+            GameObject bar = Holder(path);
+            BalanceColorBar balance = bar.AddComponent<BalanceColorBar>();
+            balance.axis = BalanceColorBar.Axis.Y;
+            balance.Positive = Color.green;
+            balance.Negative = Color.red;
+            bar.SetActive(true);
+            return bar;
         }
 
         static void WireOptions(OptionsManager options, GameManager gm)

@@ -52,9 +52,22 @@ namespace Tests
 
         static readonly List<Saved> saved = new List<Saved>();
 
+        /// The port of the leaderboard server the game is pointed at (GAME_SERVER_URL).
+        public static readonly int ServerPort = FreePort();
+
+        static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         [ModuleInitializer]
         internal static void SaveStatics()
         {
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + ServerPort + "/");
             var types = typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
                 .Concat(new[] { typeof(MIDALIN.Backend.StagedAction<MIDALIN.Backend.IntAction>), typeof(MIDALIN.Backend.StagedAction<MIDALIN.Backend.EnumAction>) });
             foreach (Type t in types)

@@ -264,9 +264,9 @@ namespace MIDALIN.Backend {
 
 			for(int i = 0; i < possible_base_titles.Count; ++i) {
 				var title = possible_base_titles[i];
-				ddPlayerTitle.options.Add(new Dropdown.OptionData(player.GenderIndex == 0 ? baseTitleTexts[title].T1 : baseTitleTexts[title].T2));
-				// A base ID is stored as -title - 1, so -3 is stored as 2.
-				ddTitleValues.Add(-title - 1); // Base titles are negative ID, attention, negation is safe here
+				// A base title -3 has the text of row 2, as in GetTitle.
+				ddPlayerTitle.options.Add(new Dropdown.OptionData(player.GenderIndex == 0 ? baseTitleTexts[-title - 1].T1 : baseTitleTexts[-title - 1].T2));
+				ddTitleValues.Add(title); // Base titles are negative ID, attention
 			}
 			ResetDropdown();
 		}
