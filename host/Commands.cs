@@ -100,6 +100,7 @@ namespace Host
 
         static object Convert(string s, Type t)
         {
+            if (s == "null" && !t.IsValueType) return null;
             if (t.IsEnum) return Enum.Parse(t, s);
             if (t == typeof(string)) return s;
             return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);

@@ -134,6 +134,9 @@ namespace Host
 
         static void BuildGame()
         {
+            // The scene's objects wake once it is complete, so that what a component reads in
+            // Awake is already set.
+            GameObject[] roots = new[] { "Canvas", "Cameras", "World", "Board", "Helpers", "LeanLocalization" }.Select(Holder).ToArray();
             C<GraphicRaycaster>("Canvas");
             EventSystem.current = C<EventSystem>("EventSystem");
             Flowchart utils = BuildUtilsFlowchart();
@@ -204,6 +207,7 @@ namespace Host
             WireShop(shop, equip);
             WirePopup(popup);
             WireGuide(guide);
+            BuildHelpers(gm);
 
             // The order of Unity's script execution: the key first, then the game manager, whose
             // object also holds FungusHooks after it.
@@ -213,7 +217,89 @@ namespace Host
             popup.gameObject.SetActive(true);
             guide.gameObject.SetActive(true);
             audio.SetActive(true);
+            foreach (GameObject root in roots) root.SetActive(true);
             build.SetActive(true);
+        }
+
+        /// The camera, model, animation, material, sound and interface helpers, each on the object
+        /// its fields describe.
+        static void BuildHelpers(GameManager gm)
+        {
+            Camera[] inn = Many(3, i => C<Camera>("Cameras/Inn" + (i == 0 ? string.Empty : i.ToString())));
+            for (int i = 1; i < inn.Length; i++) inn[i].enabled = false;
+            Go("Helpers/InnCameras").AddComponent<CameraAngles>().angles = inn;
+            GameObject map = Go("Helpers/MapCamera");
+            map.AddComponent<CameraInteraction>().target = Go("World/Board").transform;
+            map.transform.position = new Vector3(0, 0, -10);
+            ChangeCamWithRatio ratio = Go("Helpers/MainCameraRatio").AddComponent<ChangeCamWithRatio>();
+            ratio.ReferenceCamera = C<Camera>("Cameras/Main");
+            ratio.Y_16_10 = 0.05f;
+            ratio.H_16_10 = 0.9f;
+
+            AnimationClip idle = new AnimationClip { name = "idle", length = 2f, frameRate = 30f };
+            Animator previewModel = Animated("World/AnimationPreview", idle);
+            AnimClipController controller = Go("World/AnimationPreview").AddComponent<AnimClipController>();
+            controller.ReferredAnimator = previewModel;
+            controller.ReferredClip = idle;
+            Go("Helpers/AnimationCamera").AddComponent<CameraPreviewMouseInteraction>().PreviewController = controller;
+            AnimClipControllerArray crowd = Go("World/Crowd").AddComponent<AnimClipControllerArray>();
+            crowd.ReferredAnimator = Many(2, i => Animated("World/Crowd/Patron" + i, idle));
+            crowd.ReferredClip = new[] { idle, idle };
+            Go("World/Bird").AddComponent<FlyGlide>().Mator = Go("World/Bird").GetComponent<Animator>();
+
+            Go("World/Ambient").AddComponent<AnimAmbient>();
+            Material glow = new Material { name = "Glow" };
+            Go("World/Lamp").GetComponent<MeshRenderer>().sharedMaterial = glow;
+            AnimStdMat lamp = Go("World/Lamp").AddComponent<AnimStdMat>();
+            lamp.material = glow;
+            lamp.Metallic = 0.5f;
+            Material sign = new Material { name = "SignPaint" };
+            Go("World/Sign").GetComponent<MeshRenderer>().sharedMaterial = sign;
+            AnimateStandardMaterial paint = Go("World/Sign").AddComponent<AnimateStandardMaterial>();
+            paint.material = sign;
+            paint.Smoothness = 0.8f;
+            GameObject skinMesh = Go("World/CharacterSpot/SkinMesh");
+            Alvadex_MeshColorChanger skinColors = Go("World/SkinColors").GetComponent<Alvadex_MeshColorChanger>();
+            skinColors.MaterialToChange = gm.charCtrl.SkinMaterial = skinMesh.GetComponent<SkinnedMeshRenderer>().sharedMaterial;
+            skinColors.Meshes = new[] { skinMesh };
+            BenchLighting bench = Go("World/Inn").AddComponent<BenchLighting>();
+            bench.bench = Go("World/Inn/Bench");
+            bench.keyPress = "b";
+
+            Go("Canvas/Recap/Unlock/Panel").AddComponent<UIFX_BumpFade>();
+            Go("Canvas/Recap/Unlock/Title").AddComponent<UIFX_BigLittle>();
+            Go("Canvas/Quest/Special/Tooltip").AddComponent<HidableTooltip>();
+            Go("Canvas/Creation/Name/Name Input Caret");
+            Go("Canvas/Creation/Name").AddComponent<CaretStick>().up = 4f;
+            Go("Canvas/Console/Input").AddComponent<AutoFocuser>();
+            Go("Canvas/Bulletin/Article").AddComponent<DisableSelf>();
+            CallEvent door = Go("World/Inn/Door").AddComponent<CallEvent>();
+            door.ev.AddListener(() => AudioClipManager.Play(SoundSource.SFX, "door_open"));
+            GameObject confirm = Holder("Canvas/Menu/Profiles/Confirm");
+            ValidateInputField validate = confirm.AddComponent<ValidateInputField>();
+            validate.ValidationString = "ERASE";
+            validate.ValidationButton = C<Button>("Canvas/Menu/Profiles/ConfirmErase");
+            validate.ValidationButton.interactable = false;
+            validate.OnValidationOk.AddListener(() => validate.ValidationButton.interactable = true);
+            validate.OnValidationFail.AddListener(() => validate.ValidationButton.interactable = false);
+            confirm.SetActive(true);
+            Go("UtilsFlowchart").AddComponent<FungusMath>();
+            CreditsCrawling credits = Go("Canvas/Credits").AddComponent<CreditsCrawling>();
+            credits.Content = Go("Canvas/Credits/Content");
+            credits.ResetYPosition = 100f;
+            Txt("Canvas/Credits/Content/Text", "A game of quests and factions");
+
+            ButtonAudio click = C<Button>("Canvas/Menu/NewGame").gameObject.AddComponent<ButtonAudio>();
+            C<AudioSource>("AudioBGM").gameObject.AddComponent<ChangeAudioClip>();
+            Go("Audio").AddComponent<AudioClipPlayer>();
+        }
+
+        static Animator Animated(string path, AnimationClip clip)
+        {
+            Animator animator = Go(path).GetComponent<Animator>();
+            animator.States[clip.name] = new Animator.State { Name = clip.name, Clip = clip };
+            animator.DefaultState = clip.name;
+            return animator;
         }
 
         static GameObject BuildBootstrapper()
@@ -313,7 +399,7 @@ namespace Host
             gm.interactionDescription = Txt("Canvas/Quest/Description");
             Button[] opts = Many(4, i => C<Button>("Canvas/Quest/Options/opt" + i));
             gm.opt0 = opts[0]; gm.opt1 = opts[1]; gm.opt2 = opts[2]; gm.opt3 = opts[3];
-            foreach (Button b in opts) b.gameObject.AddComponent<HoverChangeTransparency>();
+            foreach (Button b in opts) b.gameObject.AddComponent<HoverChangeTransparency>().publicRefImage = b.image;
             IntersWithKeyboard keys = Go("Canvas/Quest/Options").AddComponent<IntersWithKeyboard>();
             Set(keys, "Interactions", opts.Select(b => b.gameObject).ToArray());
             Set(keys, "EvSys", EventSystem.current);

@@ -22,18 +22,26 @@ namespace Tests
 
         public Play(string saveFolder = null)
         {
-            ResetStatics();
-            World.Reset();
-            World.Quiet = true;
-            SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(SaveFolder);
-            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", SaveFolder);
-            UnityEngine.Random.InitState(7);
-            Scene.Register();
+            SaveFolder = Fresh(saveFolder);
             World.LoadScene(Scene.Game);
             Object.DestroyImmediate(Object.FindObjectsOfType(typeof(BuildManager)).Cast<BuildManager>().Single());
             World.Frame();
             World.Frame();
+        }
+
+        /// A new process: fresh statics, an empty world with the scenes registered, and the save
+        /// folder (a new empty one unless given).
+        public static string Fresh(string saveFolder = null)
+        {
+            ResetStatics();
+            World.Reset();
+            World.Quiet = true;
+            saveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(saveFolder);
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", saveFolder);
+            UnityEngine.Random.InitState(7);
+            Scene.Register();
+            return saveFolder;
         }
 
         /// The statics of the game's types as they were when the tests began, as a new process has them.

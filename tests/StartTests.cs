@@ -12,14 +12,33 @@ namespace Tests
         [Fact]
         public void WithoutSteamTheGameQuitsAtStart()
         {
-            new Play();
-            World.Reset();
-            Scene.Register();
+            Play.Fresh();
             World.LoadScene(Scene.Intro);
             for (int i = 0; i < 10 && !World.QuitRequested; i++) World.Frame();
             Assert.Equal(Scene.Game, World.LoadedScene);
             Assert.True(World.QuitRequested);
             Assert.Contains("MIDALIN 1.0_p", Commands.Show("Canvas/Version"));
+        }
+
+        [Fact]
+        public void TheIntroGoesOnAtItsEndOrAKeyAndTheCreditsLoop()
+        {
+            Play.Fresh();
+            World.LoadScene(Scene.Intro);
+            ((UnityEngine.MovieTexture)World.Find("Intro").GetComponent<UnityEngine.Renderer>().material.mainTexture).Duration = 5f;
+            World.Wait(1);
+            Assert.Equal(Scene.Intro, World.LoadedScene);
+            World.PressKey(UnityEngine.KeyCode.Space);
+            World.Frame();
+            Assert.Equal(Scene.Game, World.LoadedScene);
+            UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectsOfType(typeof(BuildManager))[0]);
+
+            UnityEngine.Transform content = World.Find("Canvas/Credits/Content").transform;
+            World.Wait(1);
+            Assert.Equal(50f, content.localPosition.y, 1);
+            World.Wait(1.1f);
+            Assert.True(content.localPosition.y < 10f);
+            Assert.Empty(World.Errors);
         }
 
         [Fact]

@@ -66,6 +66,7 @@ namespace UnityEngine
     {
         static float scale = 1f;
         public static float time { get; private set; }
+        public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static float timeScale { get { return scale; } set { scale = value; } }
@@ -74,10 +75,11 @@ namespace UnityEngine
         {
             deltaTime = step * scale;
             time += deltaTime;
+            unscaledTime += step;
             timeSinceLevelLoad += deltaTime;
         }
 
-        internal static void Reset() { time = deltaTime = timeSinceLevelLoad = 0; scale = 1f; }
+        internal static void Reset() { time = unscaledTime = deltaTime = timeSinceLevelLoad = 0; scale = 1f; }
     }
 
     public static class Input

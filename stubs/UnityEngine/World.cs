@@ -75,13 +75,19 @@ namespace UnityEngineStandIn
 
         public static IEnumerable<GameObject> Roots { get { return SceneObjects().Where(g => g.transform.parent == null); } }
 
-        /// The scene object at a path of names such as "Canvas/Menu/Start".
+        /// The scene object at a path of names such as "Canvas/Menu/Start"; "Item[2]" names the
+        /// third of the siblings called Item.
         public static GameObject Find(string path)
         {
-            string[] parts = path.Trim('/').Split('/');
-            GameObject go = Roots.FirstOrDefault(r => r.name == parts[0]);
-            for (int i = 1; go != null && i < parts.Length; i++)
-                go = go.transform.children.Select(c => c.gameObject).FirstOrDefault(c => c.name == parts[i] && !c.destroyed);
+            GameObject go = null;
+            foreach (string part in path.Trim('/').Split('/'))
+            {
+                var indexed = System.Text.RegularExpressions.Regex.Match(part, @"^(.*)\[(\d+)\]$");
+                string name = indexed.Success ? indexed.Groups[1].Value : part;
+                IEnumerable<GameObject> candidates = go == null ? Roots : go.transform.children.Select(c => c.gameObject).Where(c => !c.destroyed);
+                go = candidates.Where(c => c.name == name).Skip(indexed.Success ? int.Parse(indexed.Groups[2].Value) : 0).FirstOrDefault();
+                if (go == null) return null;
+            }
             return go;
         }
 
@@ -125,11 +131,11 @@ namespace UnityEngineStandIn
             if (pendingScene.HasValue) LoadScene(pendingScene.Value);
         }
 
-        /// Runs frames until the given game time has passed or the game quits.
+        /// Runs frames until the given time has passed, paused game time or not, or the game quits.
         public static void Wait(float seconds)
         {
-            float end = Time.time + seconds;
-            while (Time.time + 1e-4f < end && !QuitRequested) Frame();
+            float end = Time.unscaledTime + seconds;
+            while (Time.unscaledTime + 1e-4f < end && !QuitRequested) Frame();
         }
 
         static List<Behaviour> ActiveBehaviours()
@@ -197,10 +203,17 @@ namespace UnityEngineStandIn
             if (!Quiet) Console.Error.WriteLine(text);
         }
 
+        /// Unity's serializer has filled a component's fields by the time it exists, and again
+        /// before its Awake.
+        internal static void FillSerialized(Component c)
+        {
+            if (!IsEngineType(c.GetType())) FillSerializedFields(c, c.GetType(), 0);
+        }
+
         internal static void Awaken(Component c)
         {
             if (!(c is Behaviour b) || b.awoken) return;
-            if (!IsEngineType(c.GetType())) FillSerializedFields(c, c.GetType(), 0);
+            FillSerialized(c);
             b.awoken = true;
             SendMessageTo(b, "Awake");
             if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) SendMessageTo(b, "OnEnable");
