@@ -111,12 +111,16 @@ namespace Tests
         public void TheQuestsEndWritesTheRecapTheDiaryAndTheBulletin()
         {
             play.NewCharacter();
+            Player.Relation(0, Background.ULTIMATE_UNLOCK_VALUE - 3);
+            Player.InvalidateSocials();
             play.StartQuest("The Lost Ring");
             play.Choose(1);
             play.Do("wait 10");
             string recap = play.Show("Canvas/Recap");
             Assert.Contains("Changes/7: +5", recap);
             Assert.Contains("Changes/17: +20", recap);
+            Assert.Contains("Unlock/Panel/Text: MASTERY: COMMONER", recap);
+            Assert.True(World.Find("Canvas/Side/Masteries/0").activeSelf);
             Assert.True(play.Get<Button>("Canvas/Recap/End").interactable);
             play.Do("call GameManager GameManager.EndQuest");
 

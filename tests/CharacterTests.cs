@@ -36,7 +36,17 @@ namespace Tests
 
             play.Do("call Character CharacterController.SetGender 1", "call Character CharacterController.ScaleHeight 0.25");
             Assert.Equal("female", Player.Gender.SelectedLabel);
-            Assert.Equal(1.25f, World.Find("World/CharacterSpot").transform.GetChild(0).localScale.y);
+            UnityEngine.Transform model = World.Find("World/CharacterSpot/humanfemale(Clone)").transform;
+            Assert.Equal(1.25f, model.localScale.y);
+            play.Do("call Character CharacterController.NextHairStyle", "call Character CharacterController.NextSkinColor");
+            Assert.NotNull(World.Find("World/CharacterSpot/humanfemale(Clone)/hair_long0_Humanfemale(Clone)"));
+            var skin = play.Get<Alvadex_MeshColorChanger>("World/SkinColors");
+            Assert.Equal(skin.ColorAssociation[1].Color, play.Get<CharacterController>("Character").SkinMaterial.color);
+            play.Do("click \"Canvas/Shop/Armors/List/Leather Armor\"", "click Canvas/Shop/Variants/Next", "call Character ShopController.Buy");
+            UnityEngine.GameObject helm = World.Find("World/CharacterSpot/humanfemale(Clone)/Studded Leather Helm");
+            Assert.True(helm.activeSelf);
+            play.Do("call Character CharacterController.TakeOffHelm");
+            Assert.False(helm.activeSelf);
 
             Button next = play.Get<Button>("Canvas/Creation/Continue");
             play.Do("set Canvas/Creation/Name \"Ann--Marie!\"");

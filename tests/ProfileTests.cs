@@ -149,5 +149,20 @@ namespace Tests
             }
             finally { System.Environment.SetEnvironmentVariable("GAME_SYSTEM_LANGUAGE", null); }
         }
+
+        [Fact]
+        public void StoringKeepsTheUnlocksAndDeletingTheCharacterKeepsTheProfile()
+        {
+            var play = new Play();
+            play.NewCharacter();
+            Player.Relation(1, Background.UNLOCK_VALUE);
+            play.Do("call GameManager GameManager.StorePlayerProgress", "call GameManager GameManager.DeleteCharacterProgress");
+            play = new Play(play.SaveFolder);
+            string slot = play.Show("Canvas/Menu/Profiles/Slot0");
+            Assert.DoesNotContain("Race:", slot);
+            Assert.Contains("Unlocked Backgrounds: 2", slot);
+            play.Do("call GameManager GameManager.SelectProfile 0");
+            Assert.True(Player.IsBackgroundUnlocked(1));
+        }
     }
 }

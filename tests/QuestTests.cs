@@ -17,7 +17,7 @@ namespace Tests
         const string Options = "Canvas/Quest/Options/opt";
 
         readonly Play play = new Play();
-        Player Player { get { return GameManager.StaticPlayerInstance; } }
+        static Player Player { get { return GameManager.StaticPlayerInstance; } }
 
         Quest Start(string title)
         {
@@ -86,6 +86,11 @@ namespace Tests
         {
             Start("Wolves at the Farm");
             Assert.False(World.Find(Options + "1").activeSelf);
+            Player.AttribChoice = Attrib.CUN;
+            Start("Wolves at the Farm");
+            Assert.True(World.Find(Options + "1").activeSelf);
+            Assert.Equal("specialInteractionNormal", play.Get<UnityEngine.UI.Image>(Options + "1").sprite.name);
+            Player.AttribChoice = Attrib.NONE;
             Assert.True(World.Find(Options + "0").activeSelf);
             Assert.False(World.Find(Options + "3").activeSelf);
 
@@ -104,6 +109,9 @@ namespace Tests
             Assert.Equal(Interaction.Result.FAILURE, Interaction.InteractionResults[WellOption]);
             Assert.Equal((int)Interaction.Result.FAILURE, Ref.RefList[8192].Value);
             Assert.Contains("slip on the mossy stones", play.Show("Canvas/Quest/Description"));
+            Assert.Equal(Player.HPMax - 2, Player.CurrentHP);
+            Assert.Contains("Message: 2", play.Show("Canvas/Popup"));
+            Assert.Equal("Info9", play.Get<UnityEngine.UI.Image>("Canvas/Popup/Image").sprite.name);
         }
     }
 }

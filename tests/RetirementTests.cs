@@ -121,6 +121,7 @@ namespace Tests
                 string entry = play.Show("Canvas/Leaderboard/Entry");
                 Assert.Contains("NameAndTitle: Ann, ", entry);
                 Assert.Contains("Days: 4", entry);
+                Assert.Equal(UnityEngine.Color.green, play.Get<Image>("Canvas/Leaderboard/Entry/Reputations/FameBar").color);
                 play.Do("click Canvas/Leaderboard/Entry/OpenBiography");
                 Assert.Contains("Born in the vale.", play.Show("Canvas/Leaderboard/Biography"));
                 play.Do("call GameManager Leaderboard.Close", "call GameManager Leaderboard.RestorePlayer");
