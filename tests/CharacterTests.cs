@@ -143,6 +143,8 @@ namespace Tests
             Assert.Equal(1, Player.BackgroundIndex);
             Assert.False(World.Find("Canvas/CommonerSkill").activeSelf);
             Assert.Equal(Armor.Unarmored, Player.Armor);
+            Assert.NotEqual(UnityEngine.Color.black, play.Get<Text>("Canvas/Shop/Armors/List/Leather Armor/Text").color);
+            Assert.Equal(UnityEngine.Color.black, play.Get<Text>("Canvas/Shop/Armors/List/Robe/Text").color);
             Assert.Equal(60 + 20, Player.Gold);
             Assert.False(World.Find("Canvas/Side/CommonerSkill").activeSelf);
             Assert.Contains("Race: Elf", new Play(play.SaveFolder).Show("Canvas/Menu/Profiles/Slot0"));
