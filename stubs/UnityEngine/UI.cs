@@ -105,21 +105,19 @@ namespace UnityEngine.UI
         public Color normalColor { get; set; }
         public Color highlightedColor { get; set; }
         public Color pressedColor { get; set; }
-        public Color disabledColor { get; set; }
     }
 
     public struct SpriteState
     {
         public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite disabledSprite { get; set; }
     }
 
     public class Selectable : Behaviour
     {
         public bool interactable { get; set; } = true;
         public Image image { get { return GetComponent<Image>(); } set { } }
-        public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, disabledColor = Color.white };
+        public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white };
         public SpriteState spriteState { get; set; }
         public virtual void Select() { EventSystem.current.SetSelectedGameObject(gameObject); }
     }
@@ -258,7 +256,6 @@ namespace UnityEngine.UI
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         public class DropdownEvent : UnityEvent<int> { }

@@ -68,10 +68,8 @@ namespace Fungus
         }
 
         public int GetIntegerVariable(string key) { return Variable<IntegerVariable>(key).value; }
-        public bool GetBooleanVariable(string key) { return Variable<BooleanVariable>(key).value; }
         public string GetStringVariable(string key) { return Variable<StringVariable>(key).value; }
         public void SetIntegerVariable(string key, int value) { Variable<IntegerVariable>(key).value = value; }
-        public void SetFloatVariable(string key, float value) { Variable<FloatVariable>(key).value = value; }
         public void SetBooleanVariable(string key, bool value) { Variable<BooleanVariable>(key).value = value; }
         public void SetStringVariable(string key, string value) { Variable<StringVariable>(key).value = value; }
     }

@@ -147,7 +147,6 @@ namespace MIDALIN.Backend
         public JSONData(string value) { data = value; }
         public JSONData(int value) { data = value; }
         public JSONData(float value) { data = value; }
-        public JSONData(double value) { data = value; }
         public JSONData(bool value) { data = value; }
 
         public override string Value
