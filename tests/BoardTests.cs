@@ -69,8 +69,8 @@ namespace Tests
                 play.Do("call GameManager QuestManager.PickNextQuest");
             play.Do("call GameManager FungusHooks.SetQuestTime", "call GameManager FungusHooks.SetQuestLocation",
                 "call GameManager GameManager.StartSelectedQuest");
-            Assert.Equal(30, play.Get<Fungus.Flowchart>("QuestFlowchart").GetIntegerVariable("daytime"));
-            Assert.Equal("ambient_town", play.Get<Fungus.Flowchart>("QuestFlowchart").GetStringVariable("ambient_clip"));
+            Assert.Equal(30, play.Get<Fungus.Flowchart>("QuestFlowchart").GetVariable<Fungus.IntegerVariable>("daytime").value);
+            Assert.Equal("ambient_town", play.Get<Fungus.Flowchart>("QuestFlowchart").GetVariable<Fungus.StringVariable>("ambient_clip").value);
             Assert.Contains("Climb down the well yourself", play.Show("Canvas/Quest/Options"));
 
             play.Do("key DownArrow", "key Return", "wait 0.5");
@@ -113,8 +113,12 @@ namespace Tests
             play.NewCharacter();
             Player.Relation(0, Background.ULTIMATE_UNLOCK_VALUE - 3);
             Player.InvalidateSocials();
-            play.StartQuest("The Lost Ring");
+            Quest quest = play.StartQuest("The Lost Ring");
+            Assert.Contains("The old well is deep", play.Show("Canvas/Quest/Description"));
             play.Choose(1);
+            Assert.Equal(Quest.State.SUCCEEDED, quest.CurrentState);
+            Assert.Equal(100 - 10 + 30, Player.Gold);
+            Assert.Equal(1 + quest.Duration, GameManager.ElapsedDays);
             play.Do("wait 10");
             string recap = play.Show("Canvas/Recap");
             Assert.Contains("Changes/7: +5", recap);
@@ -137,19 +141,7 @@ namespace Tests
             Assert.Equal("Dropcap10", play.Get<Image>("Canvas/Bulletin/Article/Dropcap/Image").sprite.name);
             Assert.Contains("Description: n adventurer climbed down", play.Show("Canvas/Bulletin/Article"));
             Assert.False(World.Find("Canvas/Bulletin/List/Template(Clone)/img_new").activeSelf);
-        }
-
-        [Fact]
-        public void DeathByATrapShowsItsCauseAndNoDaysPass()
-        {
-            play.NewCharacter(0, "WIT");
-            play.StartQuest("The Lost Ring");
-            Player.SetHPToPercentage(40);
-            play.Choose(0);
-            Assert.True(Player.CurrentHP <= 0);
-            Assert.Contains("You Died!", play.Show("Canvas/Death/Description"));
-            Assert.Contains("Climb down the well yourself", play.Show("Canvas/Death/Cause"));
-            Assert.Equal(1, GameManager.ElapsedDays);
+            Assert.Empty(World.Errors);
         }
     }
 }

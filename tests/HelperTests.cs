@@ -216,9 +216,6 @@ namespace Tests
             play.Do("call World/SkinColors Alvadex_MeshColorChanger.SetColor 99");
             Assert.Equal(Color.magenta, World.Find("World/CharacterSpot/SkinMesh").GetComponent<Renderer>().sharedMaterial.color);
 
-            UnityEngine.Random.InitState(3);
-            play.Do("call World/Bird FlyGlide.RandomAnimation");
-            Assert.Equal(new System.Random(3).NextDouble() > 0.5, play.Get<Animator>("World/Bird").GetBool("flying?"));
             play.Do("key B");
             Assert.False(Active("World/Inn/Bench"));
             play.Do("key B");

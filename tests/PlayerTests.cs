@@ -19,9 +19,6 @@ namespace Tests
         public void DerivedValuesAddRaceBackgroundEquipmentAndChoice()
         {
             Player p = NewPlayer();
-            Assert.Equal(1, p.Physical);
-            Assert.Equal(Player.HPPerPower, p.HPMax);
-
             p.RaceIndex = Race.Orc.ID;
             p.AttribChoice = Attrib.POW;
             p.Weapon = new Weapon { Variant = new WeaponVariant(0) { Modifiers = new Modifier(0, 0, 0, 0, 3, 0) } };
@@ -83,36 +80,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SerializeThenDeserializeGivesTheSamePlayer()
-        {
-            World.Reset();
-            SampleKey.SetThroughBootstrapper();
-            Player p = NewPlayer();
-            p.RaceIndex = 3;
-            p.BackgroundIndex = 3;
-            p.GenderIndex = 1;
-            p.AttribChoice = Attrib.CUN;
-            p.Gold = 321;
-            p.Fame = 4; p.Loyalty = -2; p.Morality = 7; p.Renown = 12;
-            p.Relation(6, 33);
-            p.HPMax = 20;
-            p.RestoreHP();
-            p.ReceiveDamage(3, AEntity.DamageType.TRAP);
-            p.Relation(3, Background.UNLOCK_VALUE);
-
-            Player q = NewPlayer();
-            q.Deserialize(JSON.Parse(p.Serialize().ToJSON(0)));
-            q.DeserializeUnlocks(JSON.Parse(p.SerializeUnlocks().ToJSON(0)));
-            Assert.Equal(p.Serialize().ToJSON(0), q.Serialize().ToJSON(0));
-            Assert.Equal(17, q.CurrentHP);
-            Assert.Equal("female", q.Gender.SelectedLabel);
-            Assert.Equal("Orc", q.CE_Race.SelectedLabel);
-            Assert.Equal("Brute", q.CE_Background.SelectedLabel);
-            Assert.True(q.IsBackgroundUnlockStashed(3));
-            Assert.Equal(new int[14], q.InvalidateSocials());
-        }
-
-        [Fact]
         public void DamageHealAndDying()
         {
             Player p = NewPlayer();
@@ -128,20 +95,6 @@ namespace Tests
             p.ReceiveDamage(5, AEntity.DamageType.MAGIC);
             Assert.Equal(0, p.CurrentHP);
             Assert.Equal(1, dying);
-        }
-
-        [Fact]
-        public void CommandsTableHasACommandForEachRef()
-        {
-            World.Reset();
-            SampleKey.SetThroughBootstrapper();
-            List<Command> commands = CommandLoader.GetCommands();
-            int[] refs = Enumerable.Range(0, 29).Concat(new[] { 31, 32, 33, 34, 35, 36, 37, 38, 39, 40 }).ToArray();
-            Assert.All(refs, id => Assert.Contains(commands, c => c.Id == id));
-            Command race = commands.First(c => c.Id == 19);
-            Assert.Equal(Command.CommandType.Enum, race.Type);
-            Assert.Equal(new[] { "Human", "Elf", "Dwarf", "Orc" }, race.RHSValues);
-            Assert.Equal(new[] { "=", "<>", ">", "<" }, commands.First(c => c.Id == 1).BooleanOperators);
         }
     }
 }

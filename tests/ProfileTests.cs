@@ -65,7 +65,7 @@ namespace Tests
             var play = new Play(folder);
             Assert.Empty(World.Errors);
             Assert.Contains("<EMPTY>", play.Show("Canvas/Menu/Profiles/Slot0"));
-            Assert.Equal("0.11", JSON.Parse(EncryptionManager.Decrypt(File.ReadAllText(Path.Combine(folder, "m.dat"))))["ver"].Value);
+            Assert.Equal("0.11", ProfileManager.DataRoot["ver"].Value);
         }
 
         [Fact]

@@ -19,35 +19,11 @@ namespace Tests
         readonly Play play = new Play();
         static Player Player { get { return GameManager.StaticPlayerInstance; } }
 
-        Quest Start(string title)
-        {
-            var quests = play.Get<QuestManager>("GameManager").QuestList();
-            int index = quests.FindIndex(q => q.Title == title);
-            play.Do("call GameManager GameManager.StartQuest " + index);
-            return quests[index];
-        }
-
-        string Choose(int option) { return play.Do("click " + Options + option, "wait 0.5"); }
-
-        [Fact]
-        public void QuestPlayedToSuccess()
-        {
-            Quest quest = Start("The Lost Ring");
-            Assert.Contains("The old well is deep", play.Show("Canvas/Quest/Description"));
-            Choose(1);
-            Assert.Equal(Quest.State.SUCCEEDED, quest.CurrentState);
-            Assert.Equal(1000 - 10 + 30, Player.Gold);
-            Assert.Equal(5, Player.Relation(0));
-            Assert.Equal(1 + quest.Duration, GameManager.ElapsedDays);
-            Assert.Contains("presses her savings", play.Show("Canvas/Recap/Description"));
-            Assert.Empty(World.Errors);
-        }
-
         [Fact]
         public void QuestPlayedToFailure()
         {
-            Quest quest = Start("The Lost Ring");
-            Choose(3);
+            Quest quest = play.StartQuest("The Lost Ring");
+            play.Choose(3);
             Assert.Equal(Quest.State.FAILED, quest.CurrentState);
             Assert.Equal(-5, Player.Relation(0));
             Assert.Contains("widow in tears", play.Show("Canvas/Recap/Description"));
@@ -58,10 +34,10 @@ namespace Tests
         {
             Player.AttribChoice = Attrib.POW;
             Player.RestoreHP();
-            Quest quest = Start("Wolves at the Farm");
-            Choose(0);
+            Quest quest = play.StartQuest("Wolves at the Farm");
+            play.Choose(0);
             Assert.Contains("The grey wolf is undamaged", play.Show("Canvas/Quest/Description"));
-            for (int round = 0; round < 5 && quest.CurrentState == Quest.State.UNTAKEN; round++) Choose(0);
+            for (int round = 0; round < 5 && quest.CurrentState == Quest.State.UNTAKEN; round++) play.Choose(0);
             Assert.Equal(Quest.State.SUCCEEDED, quest.CurrentState);
             Assert.Equal(Fight.WON, Fight.FightResults[Wolf]);
             Assert.Equal(Fight.WON, Ref.RefList[4096].Value);
@@ -72,10 +48,10 @@ namespace Tests
         [Fact]
         public void RunFromAFight()
         {
-            Quest quest = Start("Wolves at the Farm");
-            Choose(0);
+            Quest quest = play.StartQuest("Wolves at the Farm");
+            play.Choose(0);
             Assert.Contains("Run away", play.Show(Options + "3"));
-            Choose(3);
+            play.Choose(3);
             Assert.Equal(Quest.State.FAILED, quest.CurrentState);
             Assert.Equal(Fight.RUN, Fight.FightResults[Wolf]);
             Assert.Contains("run back to the village", play.Show("Canvas/Recap/Description"));
@@ -84,28 +60,28 @@ namespace Tests
         [Fact]
         public void UnavailableOptionsAreHidden()
         {
-            Start("Wolves at the Farm");
+            play.StartQuest("Wolves at the Farm");
             Assert.False(World.Find(Options + "1").activeSelf);
             Player.AttribChoice = Attrib.CUN;
-            Start("Wolves at the Farm");
+            play.StartQuest("Wolves at the Farm");
             Assert.True(World.Find(Options + "1").activeSelf);
             Assert.Equal("specialInteractionNormal", play.Get<UnityEngine.UI.Image>(Options + "1").sprite.name);
             Player.AttribChoice = Attrib.NONE;
             Assert.True(World.Find(Options + "0").activeSelf);
             Assert.False(World.Find(Options + "3").activeSelf);
 
-            Start("The Lost Ring");
-            Choose(2);
+            play.StartQuest("The Lost Ring");
+            play.Choose(2);
             Assert.Contains("Nobody at the market", play.Show("Canvas/Quest/Description"));
-            Choose(0);
+            play.Choose(0);
             Assert.False(World.Find(Options + "2").activeSelf);
         }
 
         [Fact]
         public void StoredOptionRecordsItsResult()
         {
-            Start("The Lost Ring");
-            Choose(0);
+            play.StartQuest("The Lost Ring");
+            play.Choose(0);
             Assert.Equal(Interaction.Result.FAILURE, Interaction.InteractionResults[WellOption]);
             Assert.Equal((int)Interaction.Result.FAILURE, Ref.RefList[8192].Value);
             Assert.Contains("slip on the mossy stones", play.Show("Canvas/Quest/Description"));

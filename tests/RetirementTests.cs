@@ -72,22 +72,20 @@ namespace Tests
                 Retire("Ann of the Vale", "Born in the vale.");
                 Assert.False(World.Find("Canvas/Retirement/Error").activeSelf);
                 Assert.Contains("Completed Quests: 1", play.Show("Canvas/Retirement"));
-                Assert.Equal(1, server.Count);
-                Assert.Equal(100 + 50, (int)server.Character(Player.Guid.ToString())["gold"]);
 
                 play.NewCharacter();
                 play.Do("set Canvas/Menu/Immersive false");
                 Retire("Bob", string.Empty);
-                Assert.Equal(1, server.Count);
+                play.Do("call GameManager Leaderboard.FirstDisplayal", "click Canvas/Leaderboard/List/Template(Clone)");
+                Assert.Contains("Top 30 out of 1", play.Show("Canvas/Leaderboard/PlayerCount"));
+                Assert.Equal("150", play.Get<Text>("Canvas/Leaderboard/Entry/Reputations/Gold").text);
                 play.Do("call GameManager Leaderboard.FetchMemorial");
                 Assert.Contains("Text1: Bob", play.Show("Canvas/Leaderboard/List"));
-
-                server.Accepting = false;
-                play.Do("call GameManager GameManager.FillRetirement", "call GameManager Leaderboard.AssureLeaderboardConnection");
-                Assert.True(World.Find("Canvas/Retirement/Error").activeSelf);
-                Assert.True(World.Find("Canvas/Retirement/Send/ConnectionError").activeSelf);
-                Assert.False(play.Get<Toggle>("Canvas/Retirement/Send/DoSend").isOn);
             }
+            play.Do("call GameManager GameManager.FillRetirement", "call GameManager Leaderboard.AssureLeaderboardConnection");
+            Assert.True(World.Find("Canvas/Retirement/Error").activeSelf);
+            Assert.True(World.Find("Canvas/Retirement/Send/ConnectionError").activeSelf);
+            Assert.False(play.Get<Toggle>("Canvas/Retirement/Send/DoSend").isOn);
         }
 
         [Fact]
@@ -133,12 +131,16 @@ namespace Tests
         }
 
         [Fact]
-        public void TheMemorialKeepsTheFallen()
+        public void DeathByATrapShowsItsCauseAndTheMemorialKeepsTheFallen()
         {
             play.NewCharacter(0, "WIT");
             play.StartQuest("The Lost Ring");
             Player.SetHPToPercentage(40);
             play.Choose(0);
+            Assert.True(Player.CurrentHP <= 0);
+            Assert.Contains("You Died!", play.Show("Canvas/Death/Description"));
+            Assert.Contains("Climb down the well yourself", play.Show("Canvas/Death/Cause"));
+            Assert.Equal(1, GameManager.ElapsedDays);
             play.Do("set Canvas/Death/Name \"Cedric\"", "call GameManager Memorial.AddDefunct", "call GameManager Leaderboard.FetchMemorial");
             Assert.Contains("Text1: Cedric", play.Show("Canvas/Leaderboard/List"));
             Assert.True(World.Find("Canvas/Leaderboard/List/Template(Clone)/ImgDefunct").activeSelf);

@@ -24,9 +24,6 @@ namespace GameServer
         readonly Dictionary<string, string> biographies = new Dictionary<string, string>();
         public const int Shown = 30;
 
-        /// Whether the server takes new adventurers.
-        public bool Accepting = true;
-
         public string Url { get; private set; }
 
         public Server(int port)
@@ -36,10 +33,6 @@ namespace GameServer
             listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
-
-        public int Count { get { lock (gate) return players.Count; } }
-
-        public JObject Character(string guid) { lock (gate) return characters.TryGetValue(guid, out JObject c) ? c : null; }
 
         void Serve()
         {
@@ -65,7 +58,7 @@ namespace GameServer
         {
             switch (call)
             {
-                case "CanSendToLeaderboard": return Accepting ? "1" : "0";
+                case "CanSendToLeaderboard": return "1";
                 case "IsLeaderboardOnline": return "1";
                 case "TK":
                     string token = Guid.NewGuid().ToString("N");

@@ -216,7 +216,6 @@ namespace UnityEngine
 
         public void SetInteger(string n, int v) { parameters[n] = v; }
         public void SetBool(string n, bool v) { parameters[n] = v; }
-        public bool GetBool(string n) { return parameters.TryGetValue(n, out object v) && v is bool b && b; }
 
         public void SetTrigger(string n)
         {

@@ -212,7 +212,6 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChange { get { return changed; } set { changed = value; } }
         public OnChangeEvent onValueChanged { get { return changed; } set { changed = value; } }
         public SubmitEvent onEndEdit { get { return endEdit; } set { endEdit = value; } }
-        public bool isFocused { get; private set; }
 
         /// The Text that shows what was typed.
         public Text textComponent
@@ -234,7 +233,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ActivateInputField() { isFocused = true; }
+        public void ActivateInputField() { }
 
         /// What typing does: each character passes onValidateInput, then the edit ends.
         public void Type(string typed)

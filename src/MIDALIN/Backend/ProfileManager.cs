@@ -76,12 +76,12 @@ namespace MIDALIN.Backend {
         private static void LoadFile() {
             if(File.Exists(Application.persistentDataPath + "/" + FILENAME)) {
 
-                // If decryption or its base64 decoding fails, the file is deleted and replaced by a
-                // fresh one with empty profiles, so all saved progress is lost.
+                // If decryption fails, the file is deleted and replaced by a fresh one with empty
+                // profiles, so all saved progress is lost.
                 try {
                     //Decoding may except
                     _data = JSON.Parse(EncryptionManager.Decrypt(File.ReadAllText(Application.persistentDataPath + "/" + FILENAME)));
-                } catch(Exception e) when (e is CryptographicException || e is FormatException) {
+                } catch(CryptographicException) {
                     //Probably the file is compromised as the hash doesn't match.
                     File.Delete(Application.persistentDataPath + "/" + FILENAME);
                     InitializeFile();

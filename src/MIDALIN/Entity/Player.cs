@@ -55,7 +55,7 @@ namespace MIDALIN.Entity {
 		public Attrib AttribChoice { get; set; }
 
 		/// <summary>The race's, the background's and the equipment's modifiers together.</summary>
-		public Modifier Modifiers {
+		private Modifier Modifiers {
 			get {
 				Modifier sum = Race.Modifiers + Background.Modifiers;
 				if (Weapon != null && Weapon.Variant != null) sum += Weapon.Variant.Modifiers;
@@ -242,7 +242,7 @@ namespace MIDALIN.Entity {
 			return e;
 		}
 
-		public Guid Guid { get; private set; }
+		private Guid Guid { get; set; }
 		#endregion
 
 		#region Equipment

@@ -67,8 +67,6 @@ namespace Fungus
             return v;
         }
 
-        public int GetIntegerVariable(string key) { return Variable<IntegerVariable>(key).value; }
-        public string GetStringVariable(string key) { return Variable<StringVariable>(key).value; }
         public void SetIntegerVariable(string key, int value) { Variable<IntegerVariable>(key).value = value; }
         public void SetBooleanVariable(string key, bool value) { Variable<BooleanVariable>(key).value = value; }
         public void SetStringVariable(string key, string value) { Variable<StringVariable>(key).value = value; }
@@ -100,7 +98,6 @@ namespace Fungus
 
     public class Comment : Command
     {
-        public string commenterName = string.Empty;
         public string commentText = string.Empty;
     }
 
