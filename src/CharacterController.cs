@@ -1142,6 +1142,7 @@ public class CharacterController : MonoBehaviour {
 	private void StaticPlayerInstance_BackgroundChange(int background) {
 		backgroundIndex = background;
 		player.InvalidateProperties();
+		TxtPaperdollBgName.text = Locale._(Background.Names[background]);
 
 		for (int i = 0; i < Background.Backgrounds.Length; i++) {
 			BackgroundIcons[i].SetActive(false);

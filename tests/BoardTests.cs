@@ -74,7 +74,7 @@ namespace Tests
             Assert.Contains("Climb down the well yourself", play.Show("Canvas/Quest/Options"));
 
             play.Do("key DownArrow", "key Return", "wait 0.5");
-            Assert.Equal(2, Player.Mental);
+            Assert.Equal("2", play.Get<Text>("Canvas/Side/Wit").text);
             Assert.Equal("Wit + 1" + System.Environment.NewLine + "Condition: Moderate", play.Get<Text>("Canvas/Quest/Modifiers/Buff(Clone)/Tooltip/Text").text);
             Assert.Equal("Info0", play.Get<Image>("Canvas/Popup/Image").sprite.name);
             Assert.Contains(World.Find("AudioSFX").GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "buff");
@@ -82,7 +82,7 @@ namespace Tests
 
             play.StartQuest("Wolves at the Farm");
             play.Choose(2);
-            Assert.Equal(1, Player.Mental);
+            Assert.Equal("1", play.Get<Text>("Canvas/Side/Wit").text);
             Assert.Null(World.Find("Canvas/Quest/Modifiers/Buff(Clone)"));
         }
 

@@ -24,6 +24,10 @@ namespace Tests
             Assert.Contains("Background/Title: Brute", play.Show("Canvas/Creation"));
             Assert.Contains("Attributes/Power: 2", play.Show("Canvas/Creation"));
             Assert.Contains("Attributes/Cunning: 2", play.Show("Canvas/Creation"));
+            Assert.Contains("Relations/3: Clan Bloodysail: 50", play.Show("Canvas/Creation/Relations"));
+            Assert.Contains("Relations/3: Clan Bloodysail: 50", play.Show("Canvas/Side/Relations"));
+            Assert.Equal("2", play.Get<Text>("Canvas/Side/Power").text);
+            Assert.Equal("4", play.Get<Text>("Canvas/Side/Damage").text);
             Assert.True(World.Find("Canvas/Creation/Race/Locked").activeSelf);
             Assert.False(play.Get<Button>("Canvas/Creation/Done").interactable);
 
@@ -115,6 +119,7 @@ namespace Tests
             Assert.Contains("DamageReduction: 1", sheet);
             Assert.Contains("Wit: 2", sheet);
             Assert.Contains("Gold spent in armory: 40", sheet);
+            Assert.Contains("Gold earned: 30", sheet);
             Assert.Contains("Modifiers/Buff(Clone)/Tooltip/Text: Wit + 1 / Condition: Moderate", sheet);
             Assert.True(World.Find("Canvas/CharacterSheet/Races/0/img_unlocked").activeSelf);
             Assert.False(World.Find("Canvas/CharacterSheet/Races/1/img_unlocked").activeSelf);
@@ -141,6 +146,7 @@ namespace Tests
             Assert.Contains("Become a druid.", play.Show("Canvas/CommonerSkill/Description"));
             play.Do("click Canvas/CommonerSkill/Done");
             Assert.Equal(1, Player.BackgroundIndex);
+            Assert.Equal("Druid", play.Get<Text>("Canvas/Side/BackgroundName").text);
             Assert.False(World.Find("Canvas/CommonerSkill").activeSelf);
             Assert.Equal(Armor.Unarmored, Player.Armor);
             Assert.NotEqual(UnityEngine.Color.black, play.Get<Text>("Canvas/Shop/Armors/List/Leather Armor/Text").color);

@@ -129,6 +129,8 @@ namespace Tests
             Assert.Equal("flag_Italian", play.Get<Image>("Canvas/Options/Flag").sprite.name);
             Assert.Equal("greeting_Italian", World.Find("World/Innkeeper").GetComponent<UnityEngine.AudioSource>().clip.name);
             Assert.Contains("Potenza: 1", play.Show("Canvas/Side/Power"));
+            Assert.Contains("Segugi", play.Show("Canvas/Side/Relations/8"));
+            Assert.Contains("Moralità", play.Show("Canvas/Side/Reputations/Morality"));
             var quests = play.Get<QuestManager>("GameManager").QuestList();
             Quest italian = quests.Find(q => q.UUID == quest.UUID);
             Assert.Equal("L'anello perduto", italian.Title);

@@ -119,7 +119,7 @@ namespace MIDALIN
 
 		void Locale_LanguageChanged (object pre, object current)
 		{
-			UpdateAttribs();
+			player_Invalidating();
 		}
 
 		void OptionsManager_CamMovChange(bool moving)
@@ -540,6 +540,9 @@ namespace MIDALIN
 
 		void player_GoldChange (object pre, object current)
 		{
+			// Gold gained while questing is gold earned.
+			if(GameManager.Questing && (int)current > (int)pre)
+				StatsManager.AddValue(StatsManager.Stats.TGOL_EAR, (int)current - (int)pre);
 			// Negative gold is shown as 0. The player's own gold value is left as it is.
 			if((int)current<0)current=0;
 			UpdateGold((int)current);

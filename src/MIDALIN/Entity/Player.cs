@@ -69,20 +69,21 @@ namespace MIDALIN.Entity {
 
 		private int Choice(Attrib attrib) { return AttribChoice == attrib ? 1 : 0; }
 
-		// Each setter moves the base value so that the total becomes the value given.
+		// Each setter moves the base value so that the total becomes the value given, and raises
+		// PropertiesInvalidate so that what follows the attribute is shown anew.
 		public int Physical {
 			get { return power + Modifiers.Power + Choice(Attrib.POW); }
-			set { power += value - Physical; }
+			set { power += value - Physical; InvalidateProperties(); }
 		}
 
 		public int Mental {
 			get { return wit + Modifiers.Wit + Choice(Attrib.WIT); }
-			set { wit += value - Mental; }
+			set { wit += value - Mental; InvalidateProperties(); }
 		}
 
 		public int Social {
 			get { return cunning + Modifiers.Cunning + Choice(Attrib.CUN); }
-			set { cunning += value - Social; }
+			set { cunning += value - Social; InvalidateProperties(); }
 		}
 
 		public int HPMax {
@@ -287,8 +288,10 @@ namespace MIDALIN.Entity {
 			PropertiesInvalidate();
 		}
 
+		/// <summary>The preview of a new adventurer changed: everything shown of it is refreshed.</summary>
 		public void DoInvalidatePropertiesOnly() {
 			ClampHP();
+			Invalidating();
 		}
 
 		/// <summary>Everything shown of the player changed, as after a load.</summary>
