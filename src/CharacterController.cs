@@ -239,7 +239,8 @@ public class CharacterController : MonoBehaviour {
 		GameObject g = UnityEngine.Object.Instantiate(projectile);
 		g.layer = characterLayer;
 		if (CurrentWeapon.Category.Handle == HandleType.BOW) {
-			g.GetComponentInChildren<Renderer>().material = CurrentWeapon.Skin.Material;
+			if (CurrentWeapon.Skin != null)
+				g.GetComponentInChildren<Renderer>().material = CurrentWeapon.Skin.Material;
 			yield return new WaitForSeconds(CurrentWeapon.Category.WaitTime / 2);
 
 			g.transform.position = rightHand.transform.position;

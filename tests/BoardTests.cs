@@ -103,6 +103,8 @@ namespace Tests
             Assert.False(special.interactable);
             Assert.True(World.Find("Canvas/Quest/Fight/EnemyHP/Bar").transform.localScale.x < 1f);
             play.Do("wait 0.5");
+            Assert.Empty(World.Errors);
+            Assert.NotEmpty(Object.FindObjectsOfType(typeof(Projectile)));
             Assert.True(play.Get<GraphicRaycaster>("Canvas").enabled);
             Assert.False(special.interactable);
         }

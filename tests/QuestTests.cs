@@ -37,7 +37,11 @@ namespace Tests
             Quest quest = play.StartQuest("Wolves at the Farm");
             play.Choose(0);
             Assert.Contains("The grey wolf is undamaged", play.Show("Canvas/Quest/Description"));
-            for (int round = 0; round < 5 && quest.CurrentState == Quest.State.UNTAKEN; round++) play.Choose(0);
+            for (int round = 0; round < 5 && !play.Show("Canvas/Quest/Description").Contains("defeated"); round++) play.Choose(0);
+            Assert.Contains("has been defeated. You are victorious!", play.Show("Canvas/Quest/Description"));
+            Assert.Equal(Options + "0/Text: Continue", play.Show("Canvas/Quest/Options").Trim());
+            Assert.Equal(Quest.State.UNTAKEN, quest.CurrentState);
+            play.Choose(0);
             Assert.Equal(Quest.State.SUCCEEDED, quest.CurrentState);
             Assert.Equal(Fight.WON, Fight.FightResults[Wolf]);
             Assert.Equal(Fight.WON, Ref.RefList[4096].Value);

@@ -6,8 +6,8 @@ namespace MIDALIN.Backend
 {
     /// <summary>
     /// A fight with one enemy. The first option attacks, the options of the enemy's current
-    /// condition follow, the last one runs away; once the enemy is dead the only option continues to
-    /// the success situation.
+    /// condition follow, the last one runs away; the attack that kills leaves the fight on screen with
+    /// the enemy defeated, and its only option then continues to the success situation.
     /// </summary>
     public class Fight : Situation
     {
@@ -22,6 +22,11 @@ namespace MIDALIN.Backend
         private readonly bool plural, female;
         private string description;
         private Interaction attack, victory, run;
+        /// <summary>
+        /// Set while the attack of the option taken is fought out (DoFight asks IsFightValid first),
+        /// until that attack is taken.
+        /// </summary>
+        private bool striking;
 
         public Fight(Enemy enemy, Guid uuid, bool plural, bool female) : base(string.Empty, SituationType.NORMAL, uuid)
         {
@@ -90,6 +95,11 @@ namespace MIDALIN.Backend
                 interactions[i] = null;
             if (EnemyFought.CurrentCondition == Enemy.Condition.DEAD)
             {
+                if (striking)
+                {
+                    interactions[0] = attack;
+                    return;
+                }
                 victory = new Interaction(Locale._("Continue")) { Success = Success, SuccessActions = OnSuccess, ItemId = NodeId };
                 interactions[0] = victory;
                 return;
@@ -108,13 +118,16 @@ namespace MIDALIN.Backend
 
         protected override void Record(int slot, Interaction chosen)
         {
+            if (chosen == attack)
+                striking = false;
             if (Store && (chosen == victory || chosen == run))
                 FightResults[UUID] = chosen == victory ? WON : RUN;
         }
 
         public bool IsFightValid()
         {
-            return EnemyFought.CurrentCondition != Enemy.Condition.DEAD;
+            striking = EnemyFought.CurrentCondition != Enemy.Condition.DEAD;
+            return striking;
         }
 
         /// <summary>
