@@ -2166,22 +2166,22 @@ public class ShopController : MonoBehaviour
             if (item == null) continue;
             shieldButtons[item.ID].transform.FindChild("Text").GetComponent<Text>().text = Locale._(item.Name);
         }
-        if (selectedShield != null)
-            shieldButtons[selectedShield.Value].transform.FindChild("Text (1)").GetComponent<Text>().text = Locale._("Equipped");
+        if (charCtrl.shieldIndex != null)
+            shieldButtons[charCtrl.shieldIndex.Value].transform.FindChild("Text (1)").GetComponent<Text>().text = Locale._("Equipped");
         foreach (Trinket item in trinkets)
         {
             if (item == null) continue;
             trinketButtons[item.ID].transform.FindChild("Text").GetComponent<Text>().text = Locale._(item.Name);
         }
-        if (selectedTrinket != null)
-            trinketButtons[selectedTrinket.Value].transform.FindChild("Text (1)").GetComponent<Text>().text = Locale._("Equipped");
+        if (charCtrl.trinketIndex != null)
+            trinketButtons[charCtrl.trinketIndex.Value].transform.FindChild("Text (1)").GetComponent<Text>().text = Locale._("Equipped");
         foreach (Potion item in potions)
         {
             if (item == null) continue;
             potionButtons[item.ID].transform.FindChild("Text").GetComponent<Text>().text = Locale._(item.Name);
         }
-        if (selectedPotion != null)
-            potionButtons[selectedPotion.Value].transform.FindChild("Text (1)").GetComponent<Text>().text = Locale._("Equipped");
+        foreach (int id in potionBought)
+            potionButtons[id].transform.FindChild("Text (1)").GetComponent<Text>().text = Locale._("Drunk");
     }
 
 	/// <summary>

@@ -93,6 +93,11 @@ namespace Tests
             Assert.Contains("Drunk", play.Show("Canvas/Shop/Potions"));
             Assert.False(draught.interactable);
             Assert.Equal(3 + 2 + 2 * Player.HPPerPower, Player.HPMax);
+            play.Do("click \"Canvas/Shop/Trinkets/List/Lucky Charm\"", "call Character ShopController.Buy",
+                "click \"Canvas/Shop/Trinkets/List/Amulet of Wit\"", "click Canvas/Options/Languages/ITA");
+            Assert.Contains("Equipaggiato", play.Show("Canvas/Shop/Trinkets/List/Lucky Charm"));
+            Assert.DoesNotContain("Equipaggiato", play.Show("Canvas/Shop/Trinkets/List/Amulet of Wit"));
+            Assert.Contains("Bevuta", play.Show("Canvas/Shop/Potions/List/Healing Draught"));
             play.Do("call Character ShopController.ExpirePotions");
             Assert.True(draught.interactable);
             Assert.Empty(Player.Potions);
