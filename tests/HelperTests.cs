@@ -29,10 +29,12 @@ namespace Tests
             play.Do("call GameManager TutorialManager.DismissTutorial", "call GameManager TutorialManager.ShowInnTutorial_1");
             Assert.False(Active("Canvas/Tutorial/Stage0/Panel0"));
             Assert.True(Active("Canvas/Tutorial/Stage1/Panel0"));
-            play.Do("call GameManager TutorialManager.DismissTutorial 1.0", "call GameManager TutorialManager.ShowInnTutorial_1");
+            play.Do("call GameManager TutorialManager.DismissTutorial 1.0", "call GameManager TutorialManager.ShowInnTutorial_1",
+                "call GameManager TutorialManager.ShowInnTutorial_1");
             Assert.True(Active("Canvas/Tutorial/Stage2/Panel0"));
             play.Do("call GameManager TutorialManager.DismissTutorial", "call GameManager TutorialManager.DismissTutorial");
             Assert.True(GameManager.TutorialMgr.StageCompleted(TutorialManager.Stage.Questboard));
+            Assert.False(Active("Canvas/Tutorial/Header"));
 
             play.StartQuest("Wolves at the Farm");
             Assert.True(Active("Canvas/Tutorial/Stage4/Panel0"));

@@ -80,9 +80,8 @@ namespace MIDALIN.GUI
         // queues the stage and displays it if it hasn't been completed
         public bool SubmitTutorialStage(Stage s)
         {
-            // Rejects stages already finished or on screen; a stage that is queued but not yet
-            // shown can still be queued twice.
-            if (completed || completedStages.Contains(s) || (int)s == currStage) return false;
+            // Rejects stages already finished, on screen or queued.
+            if (completed || completedStages.Contains(s) || (int)s == currStage || stages.Contains(s)) return false;
 
             stages.Enqueue(s);
             DisplayTutorial();
