@@ -114,6 +114,9 @@ namespace Tests
             Assert.Equal(0.4f, play.Get<Slider>("Canvas/Options/Transparency").value);
             Assert.Equal(0.3f, World.Find("AudioSFX").GetComponent<UnityEngine.AudioSource>().volume);
             Assert.False(play.Get<Toggle>("Canvas/Options/CameraMovement").isOn);
+            Assert.Contains("1280x720", play.Show("Canvas/Options/Resolution"));
+            Assert.False(play.Get<Toggle>("Canvas/Options/Fullscreen").isOn);
+            Assert.Contains("Fastest", play.Show("Canvas/Options/Quality"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's application, time, input, settings, logging and web services.
-// Input is what the host says this frame; WWW makes its HTTP request for real.
+// Input is what the host says this frame; WWW makes its HTTP request for real. The resolution, full
+// screen and overall quality are kept between runs, as the engine keeps them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -149,25 +150,63 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080 },
         };
 
+        static int w = 1920, h = 1080;
+        static bool full = true;
+
         public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        public static int width { get { KeptSettings.Read(); return w; } }
+        public static int height { get { KeptSettings.Read(); return h; } }
+        public static bool fullScreen { get { KeptSettings.Read(); return full; } }
 
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int width, int height, bool fullScreen)
+        {
+            KeptSettings.Read();
+            Keep(width, height, fullScreen);
+            KeptSettings.Write();
+        }
 
-        internal static void Reset() { SetResolution(1920, 1080, true); }
+        internal static void Keep(int width, int height, bool fullScreen) { w = width; h = height; full = fullScreen; }
+
+        internal static void Reset() { Keep(1920, 1080, true); KeptSettings.Forget(); }
     }
 
     public static class QualitySettings
     {
         static int level = 3;
         public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-        public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index) { level = index; }
+        public static int GetQualityLevel() { KeptSettings.Read(); return level; }
+        public static void SetQualityLevel(int index) { KeptSettings.Read(); level = index; KeptSettings.Write(); }
         public static int antiAliasing { get; set; }
 
-        internal static void Reset() { level = 3; antiAliasing = 0; }
+        internal static void Keep(int index) { level = index; }
+
+        internal static void Reset() { level = 3; antiAliasing = 0; KeptSettings.Forget(); }
+    }
+
+    /// What the engine keeps between runs: the resolution, full screen and overall quality, in a
+    /// small file of the persistent data folder, read at start (their first use after a reset).
+    static class KeptSettings
+    {
+        static bool read;
+
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "engine-settings.txt"); } }
+
+        internal static void Read()
+        {
+            if (read) return;
+            read = true;
+            if (!File.Exists(FilePath)) return;
+            string[] v = File.ReadAllText(FilePath).Split(' ');
+            Screen.Keep(int.Parse(v[0]), int.Parse(v[1]), bool.Parse(v[2]));
+            QualitySettings.Keep(int.Parse(v[3]));
+        }
+
+        internal static void Write()
+        {
+            File.WriteAllText(FilePath, Screen.width + " " + Screen.height + " " + Screen.fullScreen + " " + QualitySettings.GetQualityLevel());
+        }
+
+        internal static void Forget() { read = false; }
     }
 
     public static class RenderSettings
