@@ -349,8 +349,13 @@ namespace Host
             Flowchart f = NewFlowchart("QuestFlowchart");
             GameObject camera = Go("Cameras/Main");
             AddBlock(f, "GoToLocation", Tween<MoveTo>(f, camera), Tween<RotateTo>(f, camera), AnimBool(f, camera.GetComponent<Animator>(), "moving"));
-            foreach (string message in new[] { "Dead", "QuestSucceeded", "QuestFailed", "ValidateName" })
+            foreach (string message in new[] { "QuestSucceeded", "QuestFailed", "ValidateName" })
                 OnMessage(f, message);
+            // The death screen takes the quest's place.
+            GameObject death = Go("Canvas/Death", false), questCanvas = Go("Canvas/Quest");
+            InvokeEvent dead = f.gameObject.AddComponent<InvokeEvent>();
+            dead.staticEvent.AddListener(() => { death.SetActive(true); questCanvas.SetActive(false); });
+            OnMessage(f, "Dead").commandList.Add(dead);
             SetText end = SetText(f, "Canvas/EndGame/Text");
             end.text = new StringData("The board is empty: no quest is left for you.");
             OnMessage(f, "EndGame").commandList.Add(end);

@@ -141,6 +141,7 @@ namespace Tests
             Assert.Contains("You Died!", play.Show("Canvas/Death/Description"));
             Assert.Contains("Climb down the well yourself", play.Show("Canvas/Death/Cause"));
             Assert.Equal(1, GameManager.ElapsedDays);
+            Assert.False(World.Find("Canvas/Quest").activeSelf);
             play.Do("set Canvas/Death/Name \"Cedric\"", "call GameManager Memorial.AddDefunct", "call GameManager Leaderboard.FetchMemorial");
             Assert.Contains("Text1: Cedric", play.Show("Canvas/Leaderboard/List"));
             Assert.True(World.Find("Canvas/Leaderboard/List/Template(Clone)/ImgDefunct").activeSelf);
