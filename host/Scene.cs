@@ -441,7 +441,6 @@ namespace Host
             gm.ModalComSkill = Go("Canvas/CommonerSkill", false);
             gm.BtnComSkillDone = C<Button>("Canvas/CommonerSkill/Done");
             gm.TogNewBackground = C<ToggleGroup>("Canvas/CommonerSkill/Backgrounds");
-            gm.TogNewBackground.allowSwitchOff = true;
             for (int bg = 1; bg < Background.Backgrounds.Length; bg++)
             {
                 Toggle toggle = C<Toggle>("Canvas/CommonerSkill/Backgrounds/" + bg);

@@ -149,6 +149,8 @@ namespace Tests
             Assert.False(play.Get<Button>("Canvas/CommonerSkill/Done").interactable);
             play.Do("click Canvas/CommonerSkill/Backgrounds/1");
             Assert.Contains("Become a druid.", play.Show("Canvas/CommonerSkill/Description"));
+            play.Do("click Canvas/CommonerSkill/Backgrounds/1");
+            Assert.True(play.Get<Toggle>("Canvas/CommonerSkill/Backgrounds/1").isOn);
             play.Do("click Canvas/CommonerSkill/Done");
             Assert.Equal(1, Player.BackgroundIndex);
             Assert.Equal("Druid", play.Get<Text>("Canvas/Side/BackgroundName").text);
