@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.Linq;
 using MIDALIN.Backend;
 using MIDALIN.Entity;
-using UnityEngineStandIn;
 using Xunit;
 
 namespace Tests
