@@ -25,6 +25,8 @@ public class Alvadex_MeshColorChanger : MonoBehaviour
     /// </summary>
     public CoupleRecord[] ColorAssociation;
 
+    private bool madeCopy;
+
     [System.Serializable]
     public class CoupleRecord
     {
@@ -64,7 +66,7 @@ public class Alvadex_MeshColorChanger : MonoBehaviour
                 {
                     // Matching by instance ID replaces only slots holding exactly the current
                     // material.
-                    if (mats[j].GetInstanceID() == MaterialToChange.GetInstanceID())
+                    if (mats[j] != null && mats[j].GetInstanceID() == MaterialToChange.GetInstanceID())
                     {
                         mats[j] = material;
                     }
@@ -73,7 +75,10 @@ public class Alvadex_MeshColorChanger : MonoBehaviour
                 ren.sharedMaterials = mats;
             }
         }
-        // Later calls must find this copy in the slots, so it becomes the new match target.
+        // Later calls must find this copy in the slots, so it becomes the new match target; the
+        // previous copy made here is no longer used.
+        if (madeCopy) Destroy(MaterialToChange);
         MaterialToChange = material;
+        madeCopy = true;
     }
 }

@@ -24,7 +24,7 @@ public class AnimStdMat : MonoBehaviour {
     {
         if (!Application.isPlaying)
         {
-            if(!material.shader.name.Equals("Standard"))
+            if(material == null || !material.shader.name.Equals("Standard"))
             {
                 material = null;
             }
@@ -32,7 +32,7 @@ public class AnimStdMat : MonoBehaviour {
             {
                 // Fields reload only when a different material is assigned, so inspector edits
                 // survive.
-                if (material.GetInstanceID() != _prevMaterial.GetInstanceID())
+                if (material != _prevMaterial)
                 {
                     _prevMaterial = material;
 

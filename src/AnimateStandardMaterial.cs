@@ -20,18 +20,19 @@ public class AnimateStandardMaterial : MonoBehaviour
 
     public Color AlbedoColor;
 
+    [HideInInspector, SerializeField]
     private Material _prevMaterial;
 
     /// <summary>
-    /// Runs only in the editor outside play mode. A shader other than "Standard" clears the
-    /// material. The fields are read back only when a different material is assigned, so later
+    /// Runs only in the editor outside play mode. No material, or a shader other than "Standard",
+    /// clears the material. The fields are read back only when a different material is assigned, so later
     /// inspector edits are not overwritten.
     /// </summary>
     private void OnValidate()
     {
         if (!Application.isPlaying)
         {
-            if (!material.shader.name.Equals("Standard"))
+            if (material == null || !material.shader.name.Equals("Standard"))
             {
                 material = null;
                 return;

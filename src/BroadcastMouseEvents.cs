@@ -8,12 +8,13 @@ public class BroadcastMouseEvents : MonoBehaviour {
 	
 	void OnMouseEnter()
 	{
-		// Relays the event through BroadcastMessage to this object and its children.
-		BroadcastMessage("OnMouseEnter");
+		// Relays the event through BroadcastMessage to the children and their own children, not to
+		// this object, whose handler would call itself again.
+		foreach (Transform child in transform) child.BroadcastMessage("OnMouseEnter");
 	}
 	
 	void OnMouseExit()
 	{
-		BroadcastMessage("OnMouseExit");
+		foreach (Transform child in transform) child.BroadcastMessage("OnMouseExit");
 	}
 }

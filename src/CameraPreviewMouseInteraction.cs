@@ -27,8 +27,8 @@ public class CameraPreviewMouseInteraction : MonoBehaviour
                 if (Input.GetMouseButtonDown(0) && !rotateAround)
                 {
                     // Resume after 2 seconds
-                    StopCoroutine(Resume());
-                    StartCoroutine(Resume());
+                    StopCoroutine("Resume");
+                    StartCoroutine("Resume");
                     this.rotateAround = true;
                 }
             }

@@ -16,14 +16,14 @@ public class ChangeAudioClip : MonoBehaviour {
     
     public void FadeOut(float time = 4f)
     {
-        StartCoroutine(CRFadeOut(time));
+        StartCoroutine("CRFadeOut", time);
     }
 
     IEnumerator CRFadeOut(float time)
     {
         StopCoroutine("CRFadeIn");
-        // Just in case
-        if (!isFadingIn)
+        // Just in case; a silent source keeps the level to return to
+        if (!isFadingIn && source.volume > 0f)
             baseVolume = source.volume;
         float elapsedTime = 0f;
         while (source.volume > 0f)
@@ -40,7 +40,7 @@ public class ChangeAudioClip : MonoBehaviour {
 
     public void FadeIn(float time = 4f)
     {
-        StartCoroutine(CRFadeIn(time));
+        StartCoroutine("CRFadeIn", time);
     }
 
     IEnumerator CRFadeIn(float time)
@@ -80,9 +80,9 @@ public class ChangeAudioClip : MonoBehaviour {
     {
         // Must be run with StartCoroutine. Each half takes half the time, e.g. 4 gives 2 s out and
         // 2 s in.
-        yield return StartCoroutine(CRFadeOut(time / 2f));
+        yield return StartCoroutine("CRFadeOut", time / 2f);
         Play(clip);
-        yield return StartCoroutine(CRFadeIn(time / 2f));
+        yield return StartCoroutine("CRFadeIn", time / 2f);
         
     }
 }

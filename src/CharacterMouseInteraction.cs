@@ -30,10 +30,11 @@ public class CharacterMouseInteraction : MonoBehaviour
 
     /// <summary>
     /// Restores the transforms captured in Start; calling it before Start has run would apply
-    /// default values.
+    /// default values. The editor's own Reset message, sent outside play mode, does nothing.
     /// </summary>
     public void Reset()
     {
+        if (!Application.isPlaying) return;
         this.transform.position = initPos;
         this.transform.rotation = initRot;
         cameraSet.transform.rotation = camInitRot;
@@ -78,7 +79,7 @@ public class CharacterMouseInteraction : MonoBehaviour
             if (Input.GetAxis("Mouse X") < 0 && (this.transform.eulerAngles.y >= MAX_ROT && this.transform.eulerAngles.y <= (MAX_ROT + ROT_EPS))
                 || Input.GetAxis("Mouse X") > 0 && this.transform.eulerAngles.y <= (360 - MAX_ROT) && this.transform.eulerAngles.y >= (360 - (MAX_ROT + ROT_EPS)))
             {
-                return;
+                // At the stop: no further turn that way.
             }
             else
             {

@@ -4,6 +4,8 @@ public class DuplicateFaces : MonoBehaviour
 {
 	void OnEnable()
 	{
+		// Once baked, the skinned renderer is gone and there is nothing more to do.
+		if (GetComponents<SkinnedMeshRenderer>().Length == 0) return;
 		Mesh mesh = new Mesh();
 		// Bakes the current skinned pose into a static mesh, so the copy keeps only that pose.
 		GetComponent<SkinnedMeshRenderer>().BakeMesh(mesh);

@@ -16,15 +16,15 @@ public class IntersWithKeyboard : MonoBehaviour {
         currSelected = -1;
     }
     void Update () {
-        if (Input.GetKeyDown(KeyCode.DownArrow))
+        if (Input.GetKeyDown(KeyCode.DownArrow) && System.Array.Exists(Interactions, i => i.activeSelf))
         {
             // Wraps to index 0 after the last entry; starting from -1 the first press selects
-            // entry 0. Loops forever if no entry is active.
+            // entry 0. Nothing happens if no entry is active.
             do { currSelected = (currSelected+1) % Interactions.Length; }
             while (!Interactions[currSelected].activeSelf);
             EvSys.SetSelectedGameObject(Interactions[currSelected]);
         }
-        if (Input.GetKeyDown(KeyCode.UpArrow))
+        if (Input.GetKeyDown(KeyCode.UpArrow) && System.Array.Exists(Interactions, i => i.activeSelf))
         {
             // Steps back and wraps to the last entry below 0; from -1 the first press selects the
             // last entry.

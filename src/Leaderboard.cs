@@ -338,6 +338,11 @@ public class Leaderboard: MonoBehaviour
 			post = new WWW(GameManager.JOLURL + "game_ajax.php?a=PlayerToLeaderboard&p[]=" + token, encoding.GetBytes(jPlayer.ToJSON(0)), postHeader);
 			while (!post.isDone)
 			{ }
+			// A failed upload keeps the character in the local memorial instead.
+			if (!string.IsNullOrEmpty(post.error))
+			{
+				memorial.AddRetiredAdventurer(jPlayer);
+			}
 
 			// Send bio
 			if (!string.IsNullOrEmpty(playerBiography.text))
@@ -463,7 +468,7 @@ public class Leaderboard: MonoBehaviour
 
     /// <summary>
     /// Same list as FetchLeaderboard for the profile's own entries, matched by Steam ID as well
-    /// when Steam is running. No connection check is made here, and a count is not shown.
+    /// when Steam is running. A failed request leaves only the error entry, and a count is not shown.
     /// </summary>
     public void FetchLeaderboardByUser(string filter)
     {
@@ -475,6 +480,11 @@ public class Leaderboard: MonoBehaviour
         while (!post.isDone)
         { }
         JSONNode jPlayerList = JSON.Parse(post.text);
+        if (jPlayerList == null)
+        {
+			DisplayConnectionError();
+			return;
+        }
         JSONArray jArrPlayers = jPlayerList.AsArray;
 
         foreach (Transform child in BtnTemplate.transform.parent)
@@ -625,6 +635,7 @@ public class Leaderboard: MonoBehaviour
 				{ }
 				Txt_BioDescr.text = post.text;
 				Txt_BioName.text = jPlayer["name"].Value;
+				Txt_BioTitle.text = string.Empty;
 				if (jPlayer["title"] != null)
 				{
 					Txt_BioTitle.text = titleManager.GetTitle(jPlayer["title"].AsInt, jPlayer["gender"].AsInt == 0);

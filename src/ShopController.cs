@@ -26,7 +26,7 @@ public class ShopController : MonoBehaviour
 	public Scrollbar shopArmorListScrollbar;
 	private GameObject[] armButtons;
 	public GameObject shopArmorItemTemplate;
-	private Armor selectedArm;
+	private Armor selectedArm = new Armor ();
 	private Dictionary<int, ArmorCategory> arm = new Dictionary<int, ArmorCategory>();
 	private Dictionary<int, List<ArmorVariant>> aVariants = new Dictionary<int, List<ArmorVariant>>();
 	private Dictionary<int, List<ArmorSkin>> aSkins = new Dictionary<int, List<ArmorSkin>>();
@@ -43,7 +43,7 @@ public class ShopController : MonoBehaviour
 	public Scrollbar shopWeaponListScrollbar;
 	private GameObject[] weapButtons;
 	public GameObject shopWeaponItemTemplate;
-	private Weapon selectedWeap;
+	private Weapon selectedWeap = new Weapon ();
 	private Dictionary<int, WeaponCategory> weap = new Dictionary<int, WeaponCategory> ();
 	private Dictionary<int, List<WeaponVariant>> wVariants = new Dictionary<int, List<WeaponVariant>> ();
 	private Dictionary<int, List<WeaponSkin>> wSkins = new Dictionary<int, List<WeaponSkin>> ();
@@ -1303,8 +1303,14 @@ public class ShopController : MonoBehaviour
 			// First, reset the weapon prices
 			ResetWeaponPrices();
 
-			// If player has shield and weapon doesn't allow it, unequip shield
-			if (charCtrl.shieldIndex != null && !selectedWeap.Category.AllowShield) {
+			bool bought = boughtWeapVar.Contains (selectedWeap.Variant.ID) &&
+			    ((selectedWeap.Skin == null && boughtWeapSkin.Contains (-selectedWeap.Variant.ID-1)) ||
+			     (selectedWeap.Skin != null && boughtWeapSkin.Contains (selectedWeap.Skin.ID)));
+
+			// If player has shield and weapon doesn't allow it, unequip shield (not when the weapon
+			// is refused for lack of gold below)
+			if (charCtrl.shieldIndex != null && !selectedWeap.Category.AllowShield &&
+			    (bought || GameManager.StaticPlayerInstance.Gold >= selectedWeap.Variant.Gold)) {
 				flo_equip.ExecuteBlock ("error encumbrance");
 				shieldButtons[charCtrl.shieldIndex.Value].transform.FindChild ("Text (1)")
 					.GetComponent<Text> ().text = Locale._(string.Empty);
@@ -1312,9 +1318,7 @@ public class ShopController : MonoBehaviour
 			}
 			
 			// Second, determine whether the player has already bought the variant and the skin
-			if (boughtWeapVar.Contains (selectedWeap.Variant.ID) &&
-			    ((selectedWeap.Skin == null && boughtWeapSkin.Contains (-selectedWeap.Variant.ID-1)) ||
-			     (selectedWeap.Skin != null && boughtWeapSkin.Contains (selectedWeap.Skin.ID)))) {
+			if (bought) {
 				// Variant and skin are bought. Equip or unequip the item
 				if (selectedWeap.Category.Type != WeaponType.Magic) {
 					sound = "equip_weapon";
@@ -1381,8 +1385,10 @@ public class ShopController : MonoBehaviour
 			// First, reset the shield prices
 			ResetShieldPrices();
 
-			// If player has weapon and weapon doesn't allow shield, unequip the weapon
-			if (charCtrl.CurrentWeapon != Weapon.Unarmed && !charCtrl.CurrentWeapon.Category.AllowShield) {
+			// If player has weapon and weapon doesn't allow shield, unequip the weapon (not when the
+			// shield is refused for lack of gold below)
+			if (charCtrl.CurrentWeapon != Weapon.Unarmed && !charCtrl.CurrentWeapon.Category.AllowShield &&
+			    (shieldBought.Contains (selectedShield.Value) || GameManager.StaticPlayerInstance.Gold >= shields[selectedShield.Value].Gold)) {
 				flo_equip.ExecuteBlock ("error encumbrance");
 				weapButtons[charCtrl.CurrentWeapon.Category.ID].transform.FindChild ("Text (1)")
 					.GetComponent<Text> ().text = Locale._(string.Empty);
@@ -1455,7 +1461,7 @@ public class ShopController : MonoBehaviour
 			// sets are recalculated.
 			DisableRedundantPotions ();
 			DisableRedundantTrinkets ();
-			AudioClipManager.Play(SoundSource.SFX, "button_negative");
+			AudioClipManager.Play(SoundSource.SFX, "button_positive");
 			selectedTrinket = null;
 		}
 		if (selectedPotion != null) {
@@ -2140,6 +2146,11 @@ public class ShopController : MonoBehaviour
 		#endregion
 	}
 
+	void OnDestroy() {
+		Locale.LanguageChanged -= Locale_LanguageChanged;
+		GameManager.StaticPlayerInstance.BackgroundChange -= StaticPlayerInstance_BackgroundChange;
+	}
+
 	void StaticPlayerInstance_BackgroundChange (int background)
 	{
 		UpdateListOnProficiencies ();
@@ -2193,6 +2204,7 @@ public class ShopController : MonoBehaviour
 			selectedWeap = charCtrl.CurrentWeapon;
 			// Half the price is refunded, using integer division: an item worth 25 returns 12.
 			charCtrl.EarnGold(selectedWeap.Variant.Gold / 2);
+			boughtWeapVar.Remove(selectedWeap.Variant.ID);
 			charCtrl.RemoveWeapon();
 			weapButtons[selectedWeap.Category.ID].transform.FindChild("Text (1)").GetComponent<Text>().text = selectedWeap.Variant.Gold.ToString();
 		}
@@ -2201,6 +2213,7 @@ public class ShopController : MonoBehaviour
 		    !charCtrl.CurrentArmor.Category.IsProficient (armorProficiencies [GameManager.StaticPlayerInstance.BackgroundIndex])) {
 			selectedArm = charCtrl.CurrentArmor;
 			charCtrl.EarnGold(selectedArm.Variant.Gold / 2);
+			boughtArmVar.Remove(selectedArm.Variant.ID);
 			charCtrl.TakeOffArmor();
 			armButtons[selectedArm.Category.ID].transform.FindChild("Text (1)").GetComponent<Text>().text = selectedArm.Variant.Gold.ToString();
 		}

@@ -50,6 +50,9 @@ namespace Tests
             Assert.True(scroll.transform.Find("Highlight").gameObject.activeSelf);
             play.Do("call " + World.PathOf(scroll) + " QuestScroll.OnMouseExit");
             Assert.False(scroll.transform.Find("Highlight").gameObject.activeSelf);
+            scroll.transform.parent.gameObject.AddComponent<BroadcastMouseEvents>();
+            play.Do("call " + World.PathOf(scroll.transform.parent.gameObject) + " BroadcastMouseEvents.OnMouseEnter");
+            Assert.True(scroll.transform.Find("Highlight").gameObject.activeSelf);
 
             play.Do("call GameManager QuestManager.DiscardSelectedQuest");
             Assert.Single(Scrolls());
@@ -81,6 +84,9 @@ namespace Tests
             Assert.Contains("Days: 3", play.Show("Canvas/Side").Replace("Canvas/Side/", string.Empty));
 
             play.StartQuest("Wolves at the Farm");
+            foreach (Transform option in World.Find("Canvas/Quest/Options").transform) option.gameObject.SetActive(false);
+            play.Do("key DownArrow", "key UpArrow");
+            foreach (Transform option in World.Find("Canvas/Quest/Options").transform) option.gameObject.SetActive(true);
             play.Choose(2);
             Assert.Equal("1", play.Get<Text>("Canvas/Side/Wit").text);
             Assert.Null(World.Find("Canvas/Quest/Modifiers/Buff(Clone)"));

@@ -75,9 +75,11 @@ namespace Tests
 
             play.Do("click Canvas/Shop/Armors/List/Chainmail", "call Character ShopController.Buy");
             Assert.Contains("cannot wear this armour", play.Show("Canvas/Shop/Error"));
+            play.Do("click Canvas/Shop/Armors/List/Buckler", "call Character ShopController.Buy");
             play.Do("click Canvas/Shop/Weapons/List/Bow", "call Character ShopController.Buy");
             Assert.Contains("too little gold", play.Show("Canvas/Shop/Error"));
-            Assert.Equal(60, Player.Gold);
+            Assert.Equal(30, Player.Gold);
+            Assert.True(Player.WearsShield());
 
             play.Do("set Canvas/Console/Input \"set Gold 200\"");
             play.Do("click Canvas/Shop/Weapons/List/Bow", "call Character ShopController.Buy");
@@ -86,7 +88,7 @@ namespace Tests
             Assert.Contains("cannot go together", play.Show("Canvas/Shop/Error"));
             Assert.Equal(Weapon.Unarmed, Player.Weapon);
             Assert.True(Player.WearsShield());
-            Assert.Equal(100, Player.Gold);
+            Assert.Equal(130, Player.Gold);
 
             Button draught = play.Get<Button>("Canvas/Shop/Potions/List/Healing Draught");
             play.Do("click \"Canvas/Shop/Potions/List/Healing Draught\"", "call Character ShopController.Buy");
@@ -107,6 +109,13 @@ namespace Tests
             Assert.True(World.Find("Canvas/Shop/Weapons/List/Staff").activeSelf);
             play.Do("call Character ShopController.FilterEquipment 1");
             Assert.True(World.Find("Canvas/Shop/Weapons/List/Sword").activeSelf);
+
+            play = new Play();
+            play.NewCharacter();
+            play.Do("click Canvas/Shop/Weapons/List/Bow", "call Character ShopController.Buy",
+                "click Canvas/Shop/Armors/List/Buckler", "set Canvas/Console/Input \"set Gold 20\"", "call Character ShopController.Buy");
+            Assert.Contains("too little gold", play.Show("Canvas/Shop/Error"));
+            Assert.Equal(WeaponType.Pierce, Player.Weapon.Category.Type);
         }
 
         [Fact]

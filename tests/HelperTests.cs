@@ -131,6 +131,8 @@ namespace Tests
             Assert.Equal(1f, bgm.volume);
             play.Do("call AudioBGM ChangeAudioClip.FadeOut 1", "wait 1.5");
             Assert.Equal(0f, bgm.volume);
+            play.Do("call AudioBGM ChangeAudioClip.FadeOut 1", "wait 0.5", "call AudioBGM ChangeAudioClip.FadeIn 1", "wait 1.5");
+            Assert.Equal(1f, bgm.volume);
         }
 
         [Fact]
@@ -228,6 +230,9 @@ namespace Tests
             GameObject helm = World.Find("World/ShopSpot/leather_studded_preview/leather_studded_helm_Anano");
             Assert.NotNull(helm.GetComponent<MeshFilter>());
             Assert.Empty(helm.GetComponents<SkinnedMeshRenderer>());
+            helm.SetActive(false);
+            helm.SetActive(true);
+            Assert.Single(helm.GetComponents<MeshFilter>());
         }
 
         [Fact]

@@ -55,6 +55,8 @@ namespace Tests
             Assert.Equal("Sword", Player.Weapon.Category.Name);
             Assert.Equal(Quest.State.SUCCEEDED, play.Get<QuestManager>("GameManager").GetQuestState(quest.UUID));
             Assert.Contains("Damage: 7", play.Show("Canvas/Side").Replace("Canvas/Side/", string.Empty));
+            play.Do("click \"Canvas/Shop/Armors/List/Leather Armor\"");
+            Assert.Empty(World.Errors);
         }
 
         [Fact]

@@ -86,6 +86,15 @@ namespace Tests
             Assert.True(World.Find("Canvas/Retirement/Error").activeSelf);
             Assert.True(World.Find("Canvas/Retirement/Send/ConnectionError").activeSelf);
             Assert.False(play.Get<Toggle>("Canvas/Retirement/Send/DoSend").isOn);
+
+            play.NewCharacter();
+            var dropping = new GameServer.Server(Play.ServerPort);
+            play.Do("call GameManager GameManager.FillRetirement", "call GameManager TitleManager.PopulateTitles",
+                "call GameManager Leaderboard.AssureLeaderboardConnection");
+            dropping.Dispose();
+            play.Do("set Canvas/Retirement/Name Dan", "set Canvas/Retirement/Title 0", "call GameManager Leaderboard.SendPlayer",
+                "call GameManager Leaderboard.FetchMemorial");
+            Assert.Contains("Text1: Dan", play.Show("Canvas/Leaderboard/List"));
         }
 
         [Fact]
@@ -128,6 +137,9 @@ namespace Tests
             play.Do("call GameManager Leaderboard.FirstDisplayal", "click Canvas/Leaderboard/List/Template(Clone)");
             Assert.Contains("Error (click here)", play.Show("Canvas/Leaderboard/List"));
             Assert.Contains("leaderboard is unavailable", play.Show("Canvas/Leaderboard/Entry/NameAndTitle"));
+            play.Do("click Canvas/Leaderboard/Filters/Mine");
+            Assert.Contains("Error (click here)", play.Show("Canvas/Leaderboard/List"));
+            Assert.Empty(World.Errors);
         }
 
         [Fact]

@@ -212,6 +212,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
 
+        public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
+
         public T GetComponentInChildren<T>() { return gameObjectRef.GetComponentInChildren<T>(); }
 
         public void BroadcastMessage(string methodName)
@@ -253,11 +255,12 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine, null); }
 
-        public Coroutine StartCoroutine(string methodName)
+        public Coroutine StartCoroutine(string methodName, object value = null)
         {
-            MethodInfo m = World.FindMessage(GetType(), methodName);
+            MethodInfo m = value == null ? World.FindMessage(GetType(), methodName)
+                : GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started"); return null; }
-            return World.StartCoroutine(this, (IEnumerator)m.Invoke(this, null), methodName);
+            return World.StartCoroutine(this, (IEnumerator)m.Invoke(this, value == null ? null : new[] { value }), methodName);
         }
 
         public void StopCoroutine(string methodName) { World.StopCoroutines(this, c => c.methodName == methodName); }
