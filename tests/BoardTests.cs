@@ -34,6 +34,9 @@ namespace Tests
             play.Do("call GameManager QuestManager.PopulateBoard", "call GameManager QuestManager.PickNextQuest");
             Assert.Equal(2, Scrolls().Length);
             Assert.Null(play.GameManager.GetSelectedQuest());
+            play.Do("click Canvas/Options/Languages/ITA");
+            Assert.Equal(2, play.Get<QuestManager>("GameManager").Serialize().ToJSON(0).Split("\"s\":true,\"d\":1").Length - 1);
+            play.Do("click Canvas/Options/Languages/ENG");
 
             OpenBoard();
             play.Do("call GameManager QuestManager.PickNextQuest");

@@ -92,8 +92,10 @@ namespace Tests
             Assert.Contains("Situation: B7", play.Show("Canvas/Quest/DebugLabels"));
             play.Do("key KeypadMultiply");
             Assert.False(Active("Canvas/Quest/DebugLabels"));
+            var before = play.Get<QuestManager>("GameManager").QuestList();
             play.Do("set Canvas/Console/Input restart");
             Assert.Contains("The old well", play.Show("Canvas/Quest/Description"));
+            Assert.True(before.SequenceEqual(play.Get<QuestManager>("GameManager").QuestList()));
             play.Choose(3);
             play.Do("call GameManager GameManager.DebugRestart");
             Assert.All(play.Get<QuestManager>("GameManager").QuestList(), q => Assert.Equal(Quest.State.UNTAKEN, q.CurrentState));
@@ -290,7 +292,7 @@ namespace Tests
                     "directsituation", "label.id=1", "description=You set off with the letter.", "situation.store=false", "next_sit=207", "</>",
                     "successsituation", "label.id=2", "description=The letter is delivered.", "alt_description=Delivered.", "check_id=208", "</>",
                     "action", "action.id=101", "command=1", "operator=1", "rhs=7", "</>",
-                    "</></>", "connections", "206|1", "207|2", "101|202") + "\n");
+                    "</></>", "connections", "206|1", "207|2", "101|202", "", "notes follow") + "\n");
                 File.WriteAllText(Path.Combine(folder, "plain.jax"), "20=The letter is delivered.\n");
 
                 var builder = new DefaultQuestBuilder(Language.ENG);

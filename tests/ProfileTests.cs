@@ -103,7 +103,7 @@ namespace Tests
             Assert.False(World.Find("World/Lights/Optional0").GetComponent<UnityEngine.Light>().enabled);
             play.Do("set Canvas/Options/AntiAliasing 2", "set Canvas/Options/Transparency 0.4", "set Canvas/Options/SFX/Level 0.3",
                 "set Canvas/Options/CameraMovement false", "set Canvas/Options/Resolution 0", "set Canvas/Options/Fullscreen false");
-            Assert.Equal(2, UnityEngine.QualitySettings.antiAliasing);
+            Assert.Equal(4, UnityEngine.QualitySettings.antiAliasing);
             Assert.Equal(0.4f, play.Get<Image>("Canvas/Quest/Options/opt0").color.a);
             Assert.Equal(0.3f, World.Find("AudioSFX").GetComponent<UnityEngine.AudioSource>().volume);
             Assert.False((bool)OptionsManager.Options["CamMov"]);
@@ -142,6 +142,15 @@ namespace Tests
             Assert.Equal(Quest.State.FAILED, italian.CurrentState);
             play.Do("call GameManager Diary.Show", "click Canvas/Diary/List/Template(Clone)");
             Assert.Contains("Lasci la vedova in lacrime", play.Show("Canvas/Diary/Description"));
+
+            Diary diary = play.Get<Diary>("GameManager");
+            JSONArray entries = diary.Serialize();
+            entries[0]["ad"] = new JSONData(true);
+            diary.Reset();
+            diary.Deserialize(entries, play.Get<QuestManager>("GameManager"));
+            Assert.True(diary.Serialize()[0]["ad"].AsBool);
+            play.Do("click Canvas/Options/Languages/ENG");
+            Assert.True(diary.Serialize()[0]["ad"].AsBool);
         }
 
         [Fact]

@@ -124,6 +124,10 @@ namespace Tests
             race.SelectedValue = 0;
             new EnumAction(raceRef, EnumAction.Operator.ASSIGN, 2).Compute();
             Assert.Equal("Dwarf", race.SelectedLabel);
+            var toHuman = new EnumAction(raceRef, EnumAction.Operator.ASSIGN, race.Clone()) { Revertible = true };
+            toHuman.Compute();
+            toHuman.Revert();
+            Assert.Equal("Dwarf", race.SelectedLabel);
         }
 
         [Fact]
@@ -142,6 +146,14 @@ namespace Tests
             StagedAction<IntAction>.UpdateStage(2);
             Assert.Equal(1, value);
             Assert.Empty(StagedAction<IntAction>.Stage);
+
+            new Play();
+            var player = MIDALIN.GameManager.StaticPlayerInstance;
+            var loaded = new EnumAction("19 ASSIGN " + player.CE_Race.Id + " 1 True");
+            loaded.Compute();
+            Assert.Equal(1, player.RaceIndex);
+            loaded.Revert();
+            Assert.Equal(0, player.RaceIndex);
         }
 
         [Fact]

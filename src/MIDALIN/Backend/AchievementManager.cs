@@ -46,6 +46,11 @@ namespace MIDALIN.Backend {
             genericUnlocked = new bool[genericAchievementTexts.Count];
         }
 
+        void OnDestroy() {
+            Locale.LanguageChanged -= Locale_LanguageChanged;
+            player.SocialsInvalidate -= player_SocialsInvalidate;
+        }
+
         private void player_SocialsInvalidate(int[] obj) {
             
         }

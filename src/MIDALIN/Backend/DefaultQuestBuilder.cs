@@ -42,8 +42,10 @@ namespace MIDALIN.Backend {
             if(!cachedResource.ContainsKey(uuid)) {
                 throw new Exception("Missing quest file");
             }
-            var parser_t = new DefaultQuestParser(new StreamReader(cachedResource[uuid]));
-            return parser_t.DeepParse();
+            using(var fs = new StreamReader(cachedResource[uuid])) {
+                var parser_t = new DefaultQuestParser(fs);
+                return parser_t.DeepParse();
+            }
         }
 
         /// <summary>

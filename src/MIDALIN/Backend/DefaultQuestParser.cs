@@ -364,9 +364,10 @@ namespace MIDALIN.Backend
                 connections.Insert(new Tuple<int>(int.Parse(tag.Split(CONNECTION_SEPARATOR)[0]), int.Parse(tag.Split(CONNECTION_SEPARATOR)[1])));
             }
 
-            // The stream is rewound so the caller can read the blocks from the top of the file
-            // again.
+            // The stream is rewound, and the reader's buffer dropped, so the caller can read the
+            // blocks from the top of the file again.
             reader.BaseStream.Seek(0, SeekOrigin.Begin);
+            reader.DiscardBufferedData();
         }
 
         /// <summary>

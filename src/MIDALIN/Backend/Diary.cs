@@ -40,12 +40,13 @@ namespace MIDALIN.Backend {
 
         public void UpdateLanguage (QuestManager questManager) {
             for (int i = 0; i < _questResults.Count; i++) {
-                // Only Title and Description are refetched here. IsAltDesc is not copied, so it
-                // resets to its default, and a later refresh or save uses the main text.
+                // Only Title and Description are refetched here; IsAltDesc is kept, so the entry
+                // still shows the text of its outcome.
                 _questResults[i] = new QuestResult {
                     QuestUUID = _questResults[i].QuestUUID,
                     NodeId = _questResults[i].NodeId,
                     Result = _questResults[i].Result,
+                    IsAltDesc = _questResults[i].IsAltDesc,
                     Title = questManager.GetQuest(_questResults[i].QuestUUID).Title,
                     Description = questManager.GetQuestLocalizableText(_questResults[i].QuestUUID, _questResults[i].NodeId, (_questResults[i].IsAltDesc ? 1 : 0)),
 
@@ -117,6 +118,7 @@ namespace MIDALIN.Backend {
                         QuestUUID = uuid_qid,
                         NodeId = jDiary[i]["nid"].AsInt,
                         Result = result,
+                        IsAltDesc = jDiary[i]["ad"].AsBool,
                         Title = quest.Title,
                         Description = quest.GetLocalizableText(jDiary[i]["nid"].AsInt, (jDiary[i]["ad"].AsBool ? 1 : 0)),
                     });

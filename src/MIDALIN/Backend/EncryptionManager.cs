@@ -54,21 +54,22 @@ namespace MIDALIN.Backend {
 		}
 		
 		public static MemoryStream DecryptFile(string inputFile) {
-			FileStream sourceStream = new FileStream(inputFile, FileMode.Open);
-			RijndaelManaged alg = new RijndaelManaged();
-			Rfc2898DeriveBytes RFC = new Rfc2898DeriveBytes(key, SALT);
-			CryptoStream cs = new CryptoStream(sourceStream, alg.CreateDecryptor(RFC.GetBytes(32), RFC.GetBytes(16)), CryptoStreamMode.Read);
-			
-			MemoryStream destinationStream = new MemoryStream();
-			
-			int value;
-			while ((value = cs.ReadByte()) != -1) { destinationStream.WriteByte((byte)value); }
-			
-			cs.Close();
-			sourceStream.Close();
-			
-			destinationStream.Position = 0;
-			return destinationStream;
+			using (FileStream sourceStream = new FileStream(inputFile, FileMode.Open, FileAccess.Read)) {
+				RijndaelManaged alg = new RijndaelManaged();
+				Rfc2898DeriveBytes RFC = new Rfc2898DeriveBytes(key, SALT);
+				CryptoStream cs = new CryptoStream(sourceStream, alg.CreateDecryptor(RFC.GetBytes(32), RFC.GetBytes(16)), CryptoStreamMode.Read);
+				
+				MemoryStream destinationStream = new MemoryStream();
+				
+				int value;
+				while ((value = cs.ReadByte()) != -1) { destinationStream.WriteByte((byte)value); }
+				
+				cs.Close();
+				sourceStream.Close();
+				
+				destinationStream.Position = 0;
+				return destinationStream;
+			}
 		}
 		
 		public static string DecryptTextAssetResource(string path) {

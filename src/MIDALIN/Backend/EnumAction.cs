@@ -19,9 +19,10 @@ namespace MIDALIN.Backend
 		public EnumAction(Ref lhs, Operator opt, CustomEnum rhs)
         {
 			this.lhs = lhs;
-			// Only this constructor records the value to restore, so Revert after the index, label
-			// or string constructors sets the Ref to null.
-			originalValue = (CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum));
+			// Only this constructor and Deserialize record the value to restore, so Revert after the
+			// index or label constructors sets the Ref to null. A copy is kept, since Compute changes
+			// the selection on the value it reads.
+			originalValue = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(true);
 			this.opt = opt;
 			this.rhs = rhs;
         }
@@ -114,6 +115,7 @@ namespace MIDALIN.Backend
         {
 			string[] parts = obj.Split(' ');
 			lhs = Ref.RefList[int.Parse(parts[0])];
+			originalValue = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(true);
 			opt = (Operator)Enum.Parse(typeof(Operator), parts[1]);
 			CustomEnum ce = EnumManager.Get(int.Parse(parts[2]));
 			ce.SelectedValue = int.Parse(parts[3]);

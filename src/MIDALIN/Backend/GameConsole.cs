@@ -22,7 +22,7 @@ namespace MIDALIN.Backend
             if (input.text.Split(' ')[0].Equals("get")) {
                 // Labels match without regard to case, and the first match wins.
                 var command = CommandLoader.GetCommands().FirstOrDefault(
-                    c => c.Label.ToLower() == input.text.Split(' ')[1].ToLower());
+                    c => c.Label.ToLower() == (input.text.Split(' ').ElementAtOrDefault(1) ?? string.Empty).ToLower());
 
                 if (command != null)
                 {
@@ -38,15 +38,17 @@ namespace MIDALIN.Backend
             else if (input.text.Split(' ')[0].Equals("set"))
             {
                 var command = CommandLoader.GetCommands().FirstOrDefault(
-                    c => c.Label.ToLower() == input.text.Split(' ')[1].ToLower());
+                    c => c.Label.ToLower() == (input.text.Split(' ').ElementAtOrDefault(1) ?? string.Empty).ToLower());
                 
-                if (command != null)
+                // The value must be given, and be a number for an integer or enum command.
+                if (command != null && input.text.Split(' ').Length > 2 &&
+                    (Int32.TryParse(input.text.Split(' ')[2], out int number) || command.Type == Command.CommandType.String))
                 {
                     // Integer and enum values are both written as parsed integers; a command of
                     // any other type is echoed without a change.
                     if (command.Type == Command.CommandType.Integer || command.Type == Command.CommandType.Enum)
                     {
-                        Ref.RefList[command.Id].Value = Int32.Parse(input.text.Split(' ')[2]);
+                        Ref.RefList[command.Id].Value = number;
                     }
                     else if (command.Type == Command.CommandType.String)
                     {
@@ -64,10 +66,10 @@ namespace MIDALIN.Backend
                         + Environment.NewLine + output.text;
                 }
             }
-            else if (input.text.Split(' ')[0].Equals("start"))
+            else if (input.text.Split(' ')[0].Equals("start") && Int32.TryParse(input.text.Split(' ').ElementAtOrDefault(1), out int questIndex))
             {
                 var mngr = GetComponent<GameManager>();
-                mngr.StartQuest(Int32.Parse(input.text.Split(' ')[1]));
+                mngr.StartQuest(questIndex);
             }
             else if (input.text.Split(' ')[0].Equals("restart"))
             {

@@ -31,7 +31,7 @@ namespace MIDALIN.Backend
 			ProfileManager.Data["defunct"].Add(jCharacter);
 			ProfileManager.CommitWrite();
 			
-			charaName.textComponent.text = string.Empty;
+			charaName.text = string.Empty;
 		}
 
         /// <summary>

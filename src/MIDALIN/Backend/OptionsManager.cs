@@ -34,6 +34,7 @@ namespace MIDALIN.Backend {
         [Header("Quality")]
         public Dropdown Overall_Dropdown;
         string[] AA_Names = new string[] { "Off", "2x", "4x", "8x" };
+        int[] AA_Samples = new int[] { 0, 2, 4, 8 };
         //AntiAliasing
         [Header("AA")]
         public Dropdown AntiAliasing_Dropdown;
@@ -96,9 +97,9 @@ namespace MIDALIN.Backend {
             for (int i = 0; i < 4; i++) {
                 AntiAliasing_Dropdown.options.Add(new Dropdown.OptionData(AA_Names[i]));
             }
-            // The dropdown index is used directly as the QualitySettings.antiAliasing value, so
-            // option 1 ("2x") sets antiAliasing to 1, not 2.
-            AntiAliasing_Dropdown.value = QualitySettings.antiAliasing;
+            // The dropdown index picks the QualitySettings.antiAliasing sample count, so option 1
+            // ("2x") sets antiAliasing to 2.
+            AntiAliasing_Dropdown.value = System.Array.IndexOf(AA_Samples, QualitySettings.antiAliasing);
             AntiAliasing_Dropdown.onValueChanged.AddListener(AAChanged);
 
             //Resolutions
@@ -107,8 +108,8 @@ namespace MIDALIN.Backend {
                 float ratio = (float)Screen.resolutions[i].width / Screen.resolutions[i].height;
                 // Keeps only aspect ratios between 1.55 and 1.8, roughly 16:10 to 16:9. For
                 // example 1920x1080 gives 1.78 and stays, while 1280x1024 gives 1.25 and is
-                // dropped. If nothing matches, the list is empty and ResolutionChanged has no
-                // entry to index.
+                // dropped. If nothing matches, the list is empty and ResolutionChanged keeps the
+                // current size.
                 if (ratio > 1.55f && ratio < 1.8f) {
                     resolutions.Add(Screen.resolutions[i]);
                 }
@@ -323,7 +324,7 @@ namespace MIDALIN.Backend {
         }
 
         void AAChanged(int quality) {
-            QualitySettings.antiAliasing = quality;
+            QualitySettings.antiAliasing = AA_Samples[quality];
             bool enabled = false;
             // Image-effect antialiasing on the cameras follows the same on/off state as hardware
             // MSAA.
@@ -355,7 +356,9 @@ namespace MIDALIN.Backend {
         }
 
         void ResolutionChanged(int resIndex, bool fullScreen) {
-            Screen.SetResolution(resolutions[resIndex].width, resolutions[resIndex].height, fullScreen);
+            // With no listed resolution only the full screen setting changes.
+            if (resolutions.Count == 0) Screen.SetResolution(Screen.width, Screen.height, fullScreen);
+            else Screen.SetResolution(resolutions[resIndex].width, resolutions[resIndex].height, fullScreen);
         }
 
         /// <summary>
@@ -433,15 +436,14 @@ namespace MIDALIN.Backend {
         }
 
         /// <summary>
-        /// Flips left-anchored texts to right-anchored. LowerLeft maps to MiddleRight, not
-        /// LowerRight.
+        /// Flips left-anchored texts to right-anchored, keeping their row.
         /// </summary>
         private void SwapTextAlignment() {
             foreach (Text t in AlignedTexts) {
                 if (t.alignment == TextAnchor.MiddleLeft) {
                     t.alignment = TextAnchor.MiddleRight;
                 } else if (t.alignment == TextAnchor.LowerLeft) {
-                    t.alignment = TextAnchor.MiddleRight;
+                    t.alignment = TextAnchor.LowerRight;
                 } else if (t.alignment == TextAnchor.UpperLeft) {
                     t.alignment = TextAnchor.UpperRight;
                 }

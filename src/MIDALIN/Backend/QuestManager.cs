@@ -125,6 +125,15 @@ namespace MIDALIN.Backend
                 }
             }
 
+            // The spawned quests are moved to the new objects too, with their spawn day.
+            for (int i = 0; i < spawnedQuests.Count; i++)
+            {
+                Quest fresh = questList.FirstOrDefault(q => q.UUID.Equals(spawnedQuests[i].UUID));
+                if (fresh == null) continue;
+                fresh.SpawnDay = spawnedQuests[i].SpawnDay;
+                spawnedQuests[i] = fresh;
+            }
+
             // The board's scrolls are pointed at the new objects so they don't keep the replaced
             // ones.
             questBoard.SubstituteCurrentScrollsWithList(questList);
@@ -308,10 +317,9 @@ namespace MIDALIN.Backend
         public Quest RestartQuest(Guid guid) {
             IQuestBuilder builder = (IQuestBuilder)Activator.CreateInstance(_questBuilderType);
             builder.CurrentLanguage = Locale.CurrentLanguage;
-            // Fetching replaces every quest object in questList, along with the states they held,
-            // before the build.
-            this.questList = builder.FetchShallowQuests();
-            return this.questList.FirstOrDefault(q => q.UUID.Equals(guid)).Build((IQuestBuilder)Activator.CreateInstance(_questBuilderType));
+            // Only the quest's situations are built anew: the list, the other quests' states, the
+            // board and the selection keep their objects.
+            return this.questList.FirstOrDefault(q => q.UUID.Equals(guid)).Build(builder);
         }
 
         #region Serialization/Deserialization

@@ -164,7 +164,7 @@ namespace MIDALIN.Backend {
 				int new_title;
 				do {
 					// Base titles are negative ID, attention
-					new_title = Random.Range(-baseTitleTexts.Count, -1);
+					new_title = Random.Range(-baseTitleTexts.Count, 0);
 				} while(baseTitles.Contains(new_title));
 				baseTitles.Add(new_title);
 			}
