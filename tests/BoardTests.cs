@@ -86,6 +86,11 @@ namespace Tests
             Assert.Contains(World.Find("AudioSFX").GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "buff");
             Assert.Contains("Days: 3", play.Show("Canvas/Side").Replace("Canvas/Side/", string.Empty));
 
+            GameManager.StaticInfoPopup.ShowPanel(MIDALIN.GUI.InfoPopup.PopupType.BRANCHING);
+            play.Do("wait 1");
+            Assert.Equal(0f, play.Get<Animator>("Canvas/Popup").speed);
+            play.Do("call InfoPopup InfoPopup.Terminate");
+            Assert.Equal(1f, play.Get<Animator>("Canvas/Popup").speed);
             play.StartQuest("Wolves at the Farm");
             foreach (Transform option in World.Find("Canvas/Quest/Options").transform) option.gameObject.SetActive(false);
             play.Do("key DownArrow", "key UpArrow");

@@ -72,6 +72,9 @@ namespace Tests
             Assert.Equal("Leather Armor", Player.Armor.Variant.Name);
             Assert.Equal(3 + 2 * Player.HPPerPower, Player.HPMax);
             Assert.Equal(40, StatsManager.GetStat(StatsManager.Stats.TGOL_SPE));
+            new UnityEngine.GameObject("Sheet").AddComponent<StatsManager>();
+            play.Do("wait 0.1");
+            Assert.Equal(40, StatsManager.GetStat(StatsManager.Stats.TGOL_SPE));
 
             play.Do("click Canvas/Shop/Armors/List/Chainmail", "call Character ShopController.Buy");
             Assert.Contains("cannot wear this armour", play.Show("Canvas/Shop/Error"));

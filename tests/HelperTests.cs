@@ -41,6 +41,11 @@ namespace Tests
             play.Do("call GameManager TutorialManager.DismissTutorial", "click Canvas/Quest/Options/opt0", "wait 0.5");
             Assert.True(Active("Canvas/Tutorial/Stage5/Panel0"));
             Assert.Equal(0f, Time.timeScale);
+            play.Do("call GameManager TutorialManager.SoftReset");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Active("Canvas/Tutorial/Stage5/Panel0"));
+            play.Do("call GameManager TutorialManager.SubmitTutorialStage 5");
+            Assert.True(Active("Canvas/Tutorial/Stage5/Panel0"));
             play.Do("call GameManager TutorialManager.DismissTutorial");
             Assert.Equal(1f, Time.timeScale);
             play.Do("call GameManager GameManager.SaveProgress");
@@ -51,6 +56,8 @@ namespace Tests
             Assert.False(GameManager.TutorialMgr.StageCompleted(TutorialManager.Stage.CommSkill));
             again.Do("call GameManager TutorialManager.Reset");
             Assert.False(GameManager.TutorialMgr.StageCompleted(TutorialManager.Stage.Fight));
+            again.Do("call GameManager TutorialManager.SubmitTutorialStage 5", "call GameManager TutorialManager.Reset");
+            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]

@@ -830,7 +830,7 @@ namespace MIDALIN
 			yield return new WaitForSeconds(1f);
 			// Removes the iTween component left by the tweens above once they have had time to
 			// finish.
-			Destroy(InteractionToDeath.GetComponent<iTweenCommand>());
+			Destroy(InteractionToDeath.GetComponent<iTween>());
 		}
 
 	}

@@ -752,18 +752,18 @@ namespace MIDALIN
 		}
 
 		public void FillRetirement () {
-			// Without network reachability the error modal is shown, and execution still goes on
-			// to the request.
+			// Without network reachability the error modal is shown, and no request is made.
 			if (Application.internetReachability == NetworkReachability.NotReachable) {
 				this.MdlRetirementError.SetActive (true);
-			}
-			WWW www = new WWW(GameManager.JOLURL +
-				"game_ajax.php?a=CanSendToLeaderboard");
-			// Blocks the frame until the leaderboard check request completes. Any reply other than
-			// "1" shows the error modal, but the statistics are still filled in below.
-			while (!www.isDone) {}// wait for www
-			if (www.text != "1") {
-				this.MdlRetirementError.SetActive (true);
+			} else {
+				WWW www = new WWW(GameManager.JOLURL +
+					"game_ajax.php?a=CanSendToLeaderboard");
+				// Blocks the frame until the leaderboard check request completes. Any reply other than
+				// "1" shows the error modal, but the statistics are still filled in below.
+				while (!www.isDone) {}// wait for www
+				if (www.text != "1") {
+					this.MdlRetirementError.SetActive (true);
+				}
 			}
 			this.RetirementQuestCompleted.text = Locale.@_("Completed Quests") + ": " + this.questManager.CompletedQuests;
 			this.RetiriementDaysElapsed.text = GameManager._elapsedDay.ToString ();
@@ -1203,7 +1203,7 @@ namespace MIDALIN
 			this.ShowProgressIcon ();
 			ProfileManager.DataRoot ["options"] = this.optionsManager.Serialize ();
 			ProfileManager.CommitWrite ();
-			StartCoroutine (this.HideProgressIcon ());
+			StartCoroutine ("HideProgressIcon");
 		}
 
 		/// <summary>
@@ -1283,7 +1283,7 @@ namespace MIDALIN
 			ProfileManager.DataRoot ["achievements"] = achievementMgr.Serialize ();
 
 			ProfileManager.CommitWrite ();
-			StartCoroutine (this.HideProgressIcon ());
+			StartCoroutine ("HideProgressIcon");
 		}
 
 		public void DeleteCharacterProgress () {
@@ -1303,7 +1303,7 @@ namespace MIDALIN
 			// fills the profile information
 			this.FillProfilesInfo ();
 
-			StartCoroutine(this.HideProgressIcon ());
+			StartCoroutine("HideProgressIcon");
 		}
 
 		public void DeleteProfile (int slot) {
@@ -1322,7 +1322,7 @@ namespace MIDALIN
 				}
 			}
 			this.FillProfilesInfo ();
-			StartCoroutine(this.HideProgressIcon ());
+			StartCoroutine("HideProgressIcon");
 		}
 
 		private void FillProfilesInfo () {
@@ -1446,7 +1446,7 @@ namespace MIDALIN
 					OnLoadProgress ();
 				}
 			}
-			StartCoroutine(this.HideProgressIcon ());
+			StartCoroutine("HideProgressIcon");
 		}
 
 		#endregion
@@ -1679,7 +1679,7 @@ namespace MIDALIN
 		/// Shows the progress icon in the interface
 		/// </summary>
 		void ShowProgressIcon () {
-			this.StopCoroutine (HideProgressIcon ());
+			this.StopCoroutine ("HideProgressIcon");
 			this.SavingIcon.SetActive (true);
 		}
 

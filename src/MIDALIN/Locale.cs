@@ -543,7 +543,7 @@ namespace MIDALIN
             texts["is undamaged and ready to engage in combat.P,F"].Add(Language.POL, "są w pełni sił i gotowe do walki.");
             texts["is barely scratched. You ought to do better than this.S,M"].Add(Language.POL, "jest ledwie zadrapany. Powinieneś się bardziej postarać.");
             texts["is barely scratched. You ought to do better than this.P,M"].Add(Language.POL, "są ledwie zadrapani. Powinieneś się bardziej postarać.");
-            texts["is barely scratched. You ought to do better than this.S,F"].Add(Language.POL, "jest ledwie ledwie zadrapana. Powinieneś się bardziej postarać.");
+            texts["is barely scratched. You ought to do better than this.S,F"].Add(Language.POL, "jest ledwie zadrapana. Powinieneś się bardziej postarać.");
             texts["is barely scratched. You ought to do better than this.P,F"].Add(Language.POL, "są ledwie zadrapane. Powinieneś się bardziej postarać.");
             texts["is battered. Keep striking!S,M"].Add(Language.POL, "jest mocno poobijany. Nie przestawaj!");
             texts["is battered. Keep striking!P,M"].Add(Language.POL, "są mocno poobijani. Nie przestawaj!");

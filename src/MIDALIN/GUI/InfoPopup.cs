@@ -150,9 +150,11 @@ namespace MIDALIN.GUI {
 		/// Called when the player exits the <see cref="Scene"/> that typically holds this element.
 		/// </summary>
 		public void Terminate() {
-			// Stopping the coroutine skips its own reset of looping, so the flag is cleared here.
+			// Stopping the coroutines skips their own resets of looping and of a tutorial pause, so
+			// the flag and the animator speed are restored here.
 			StopAllCoroutines();
 			looping = false;
+			PanelAnimator.speed = 1;
 			infoQueue.Clear();
 			PanelAnimator.SetTrigger(TerminationTriggerName);
 			gameObject.transform.position = startPos;

@@ -64,7 +64,9 @@ namespace MIDALIN.GUI
         {
             if (!completed && currStage != NONE)
             {
-                Tutorials[currStage].Dispose();
+                // The stage is put back unstarted, its controls and time restored, so it shows
+                // from its first panel when it comes again.
+                Tutorials[currStage].Reset(true);
                 Header.SetActive(false);
                 stages.Clear();
 
@@ -243,9 +245,17 @@ namespace MIDALIN.GUI
                 for (int i = 0; i < GosToHandle.Length; i++) GosToHandle[i].SetActive(!GosToHandle[i].activeSelf);
             }
 
+            /// <summary>
+            /// Reverting hides the panel on screen and restores the controls and the time scale.
+            /// </summary>
             public void Reset(bool revert = false)
             {
-                if(revert && !Completed) ToggleControls();
+                if(revert && !Completed)
+                {
+                    Panels[currIndex].SetActive(false);
+                    if (PauseGame) Time.timeScale = 1f;
+                    ToggleControls();
+                }
 
                 currIndex = 0;
             }

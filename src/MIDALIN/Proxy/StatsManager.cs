@@ -90,11 +90,12 @@ namespace MIDALIN.Proxy
         }
 
         /// <summary>
-        /// Seeds the counters before anything else can read them.
+        /// Seeds the counters before anything else can read them, once: those kept from an earlier
+        /// scene stay.
         /// </summary>
         void Start()
         {
-            InitializeDictionary();
+            if (statsDict.Count == 0) InitializeDictionary();
             player = GameManager.StaticPlayerInstance;
 
             // The toggle drives the model's helm directly, so the preview always matches the

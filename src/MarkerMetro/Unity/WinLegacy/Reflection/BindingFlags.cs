@@ -9,13 +9,13 @@ namespace MarkerMetro.Unity.WinLegacy.Reflection
         /// Default is 0, so an unset value reads as Default.
         /// </summary>
         Default = 0,
-        Public = 1,
-        Instance = 2,
-        InvokeMethod = 3,
-        NonPublic = 4,
-        Static = 5,
-        FlattenHierarchy = 6,
-        DeclaredOnly = 7, // Only member which declared on this type (not include inherited member).
-        IgnoreCase = 8, // ignore SearchName's Case.
+        Public = 16,
+        Instance = 4,
+        InvokeMethod = 256,
+        NonPublic = 32,
+        Static = 8,
+        FlattenHierarchy = 64,
+        DeclaredOnly = 2, // Only member which declared on this type (not include inherited member).
+        IgnoreCase = 1, // ignore SearchName's Case.
     }
 }
