@@ -20,13 +20,13 @@ public class AnimClipController : MonoBehaviour
             if (ReferredAnimator.GetCurrentAnimatorClipInfo(0)[i].clip.name.Equals(ReferredClip.name))
             {
                 Pause();
-                var Clip = ReferredAnimator.GetCurrentAnimatorClipInfo(0)[i].clip;
+                var clip = ReferredAnimator.GetCurrentAnimatorClipInfo(0)[i].clip;
                 // Frame to normalized time: at 30 fps and a 2 s clip, frame 15 gives 15 / 60 =
                 // 0.25.
-                var curFrame = frame / (Clip.frameRate * Clip.length);
+                var normalizedTime = frame / (clip.frameRate * clip.length);
                 // Layer -1 lets the Animator locate the current state by its hash and restart it
                 // there.
-                ReferredAnimator.Play(ReferredAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash, -1, curFrame);
+                ReferredAnimator.Play(ReferredAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash, -1, normalizedTime);
             }
         }
     }
@@ -38,14 +38,14 @@ public class AnimClipController : MonoBehaviour
             if (ReferredAnimator.GetCurrentAnimatorClipInfo(0)[i].clip.name.Equals(ReferredClip.name))
             {
                 Pause();
-                var Clip = ReferredAnimator.GetCurrentAnimatorClipInfo(0)[i].clip;
+                var clip = ReferredAnimator.GetCurrentAnimatorClipInfo(0)[i].clip;
                 // On a looping state normalizedTime keeps counting past 1, so this frame can
                 // exceed the clip length.
                 var curFrame = (int)Mathf.Round(ReferredAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime *
-                                                Clip.length * Clip.frameRate);
+                                                clip.length * clip.frameRate);
                 curFrame = next ? curFrame + 1 : curFrame - 1;
-                var nextFrame = curFrame / (Clip.frameRate * Clip.length);
-                ReferredAnimator.Play(ReferredAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash, -1, nextFrame);
+                var normalizedTime = curFrame / (clip.frameRate * clip.length);
+                ReferredAnimator.Play(ReferredAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash, -1, normalizedTime);
             }
         }
     }

@@ -28,11 +28,11 @@ public class AnimClipControllerArray : MonoBehaviour
                 {
                     // Pause() stops every animator in the array, not just the one being matched.
                     Pause();
-                    var Clip = ReferredAnimator[j].GetCurrentAnimatorClipInfo(0)[i].clip;
+                    var clip = ReferredAnimator[j].GetCurrentAnimatorClipInfo(0)[i].clip;
                     // At 30 fps and a 4 s clip, frame 60 gives 60 / 120 = 0.5 for each animator.
-                    var curFrame = frame / (Clip.frameRate * Clip.length);
+                    var normalizedTime = frame / (clip.frameRate * clip.length);
                     ReferredAnimator[j].Play(ReferredAnimator[j].GetCurrentAnimatorStateInfo(0).fullPathHash, -1,
-                        curFrame);
+                        normalizedTime);
                 }
             }
         }
@@ -47,16 +47,16 @@ public class AnimClipControllerArray : MonoBehaviour
                 if (ReferredAnimator[j].GetCurrentAnimatorClipInfo(0)[i].clip.name.Equals(ReferredClip[j].name))
                 {
                     Pause();
-                    var Clip = ReferredAnimator[j].GetCurrentAnimatorClipInfo(0)[i].clip;
+                    var clip = ReferredAnimator[j].GetCurrentAnimatorClipInfo(0)[i].clip;
                     // The frame comes from each animator's own normalized time, so animators out
                     // of step stay out of step.
                     var curFrame = (int)Mathf.Round(
                         ReferredAnimator[j].GetCurrentAnimatorStateInfo(0).normalizedTime *
-                        Clip.length * Clip.frameRate);
+                        clip.length * clip.frameRate);
                     curFrame = next ? curFrame + 1 : curFrame - 1;
-                    var nextFrame = curFrame / (Clip.frameRate * Clip.length);
+                    var normalizedTime = curFrame / (clip.frameRate * clip.length);
                     ReferredAnimator[j].Play(ReferredAnimator[j].GetCurrentAnimatorStateInfo(0).fullPathHash, -1,
-                        nextFrame);
+                        normalizedTime);
                 }
             }
         }

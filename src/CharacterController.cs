@@ -409,7 +409,7 @@ public class CharacterController : MonoBehaviour {
 				// Capitalise the body prefab name to build the child name. For a prefab named
 				// "human", the armor child is "<armor>_Human" and the helm is
 				// "<armor>_helm_Human".
-				var suffix = selectedPrefab.name.Substring(0, 1).ToString().ToUpper() +
+				var suffix = selectedPrefab.name.Substring(0, 1).ToUpper() +
 				             selectedPrefab.name.Substring(1);
 				// The armor mesh is a child of the armor prefab chosen by the body prefab suffix.
 				// Only that child is instantiated, not the whole prefab.
@@ -820,8 +820,8 @@ public class CharacterController : MonoBehaviour {
 
 		for (int i = 0; i < BackgroundButtons.Length; i++) {
 			// The loop index is copied into a local so that each listener captures its own value.
-			int t_i = i;
-			BackgroundButtons[i].onClick.AddListener(() => SetBackground(t_i));
+			int buttonIndex = i;
+			BackgroundButtons[i].onClick.AddListener(() => SetBackground(buttonIndex));
 		}
 	}
 
@@ -865,18 +865,18 @@ public class CharacterController : MonoBehaviour {
 		rootBone = character.transform.FindChild(selectedPrefab.name + "_head").GetComponent<SkinnedMeshRenderer>()
 			.rootBone;
 
-		var sffx = selectedPrefab.name.Substring(0, 1).ToString().ToUpper() + selectedPrefab.name.Substring(1);
+		var suffix = selectedPrefab.name.Substring(0, 1).ToUpper() + selectedPrefab.name.Substring(1);
 		// Mount points follow the Mixamo rig path below the "<Prefab>2" armature. A rig with other
 		// bone names makes these lookups return null.
-		rightHand = character.transform.FindChild(sffx +
+		rightHand = character.transform.FindChild(suffix +
 		                                          "2/mixamorig:Hips/mixamorig:Spine/mixamorig:Spine1/mixamorig:Spine2/mixamorig:RightShoulder/mixamorig:RightArm/mixamorig:RightForeArm/mixamorig:RightHand/mixamorig:RightHandIndex1");
-		rightForearm = character.transform.FindChild(sffx +
+		rightForearm = character.transform.FindChild(suffix +
 		                                             "2/mixamorig:Hips/mixamorig:Spine/mixamorig:Spine1/mixamorig:Spine2/mixamorig:RightShoulder/mixamorig:RightArm/mixamorig:RightForeArm");
-		leftHand = character.transform.FindChild(sffx +
+		leftHand = character.transform.FindChild(suffix +
 		                                         "2/mixamorig:Hips/mixamorig:Spine/mixamorig:Spine1/mixamorig:Spine2/mixamorig:LeftShoulder/mixamorig:LeftArm/mixamorig:LeftForeArm/mixamorig:LeftHand/mixamorig:LeftHandIndex1");
-		leftForearm = character.transform.FindChild(sffx +
+		leftForearm = character.transform.FindChild(suffix +
 		                                            "2/mixamorig:Hips/mixamorig:Spine/mixamorig:Spine1/mixamorig:Spine2/mixamorig:LeftShoulder/mixamorig:LeftArm/mixamorig:LeftForeArm");
-		back = character.transform.FindChild(sffx +
+		back = character.transform.FindChild(suffix +
 		                                     "2/mixamorig:Hips/mixamorig:Spine/mixamorig:Spine1/mixamorig:Spine2");
 
 		//add floor
@@ -1043,11 +1043,11 @@ public class CharacterController : MonoBehaviour {
 					hairStyleIndex = maleHairStyles.Length;
 				}
 				if (hairStyleIndex > 0) {
-					var sffx = selectedPrefab.name.Substring(0, 1).ToString().ToUpper() +
+					var suffix = selectedPrefab.name.Substring(0, 1).ToUpper() +
 					           selectedPrefab.name.Substring(1);
 					hair = Instantiate(
 						maleHairStyles[hairStyleIndex - 1].transform
-							.FindChild(maleHairStyles[hairStyleIndex - 1].name + "_" + sffx).gameObject);
+							.FindChild(maleHairStyles[hairStyleIndex - 1].name + "_" + suffix).gameObject);
 				}
 				break;
 			case 1:
@@ -1058,11 +1058,11 @@ public class CharacterController : MonoBehaviour {
 					hairStyleIndex = femaleHairStyles.Length;
 				}
 				if (hairStyleIndex > 0) {
-					var sffx = selectedPrefab.name.Substring(0, 1).ToString().ToUpper() +
+					var suffix = selectedPrefab.name.Substring(0, 1).ToUpper() +
 					           selectedPrefab.name.Substring(1);
 					hair = Instantiate(
 						femaleHairStyles[hairStyleIndex - 1].transform
-							.FindChild(femaleHairStyles[hairStyleIndex - 1].name + "_" + sffx).gameObject);
+							.FindChild(femaleHairStyles[hairStyleIndex - 1].name + "_" + suffix).gameObject);
 				}
 				break;
 		}
@@ -1259,11 +1259,11 @@ public class CharacterController : MonoBehaviour {
 			beardStyleIndex = maleBeardStyles.Length;
 		}
 		if (beardStyleIndex > 0) {
-			var sffx = selectedPrefab.name.Substring(0, 1).ToString().ToUpper() +
+			var suffix = selectedPrefab.name.Substring(0, 1).ToUpper() +
 				selectedPrefab.name.Substring(1);
 			beard = Instantiate(
 				maleBeardStyles[beardStyleIndex - 1].transform
-					.FindChild(maleBeardStyles[beardStyleIndex - 1].name + "_" + sffx).gameObject);
+					.FindChild(maleBeardStyles[beardStyleIndex - 1].name + "_" + suffix).gameObject);
 		}
 		if (beard != null) {
 			UpdateHairColor();

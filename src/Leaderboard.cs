@@ -389,7 +389,7 @@ public class Leaderboard: MonoBehaviour
 			if (child == BtnTemplate.transform) { continue; }
 			Destroy(child.gameObject);
 		}
-		GameObject newListItem = Instantiate(BtnTemplate) as GameObject;
+		GameObject newListItem = Instantiate(BtnTemplate);
 		newListItem.SetActive(true);
 		newListItem.transform.SetParent(BtnTemplate.transform.parent, false);
 		newListItem.transform.Find("Text1").GetComponent<Text>().text = Locale._("Error (click here)"); //Player name
@@ -450,7 +450,7 @@ public class Leaderboard: MonoBehaviour
 		string nodeStat = filter.Replace("%2B", string.Empty).Replace("-", string.Empty);
 		foreach (JSONNode jPlayer in jArrPlayers)
         {
-            GameObject newListItem = Instantiate(BtnTemplate) as GameObject;
+            GameObject newListItem = Instantiate(BtnTemplate);
             newListItem.SetActive(true);
             newListItem.transform.SetParent(BtnTemplate.transform.parent, false);
 			newListItem.transform.Find("Text1").GetComponent<Text>().text = (string)jPlayer["name"]; //Player name
@@ -496,7 +496,7 @@ public class Leaderboard: MonoBehaviour
 		string nodeStat = filter.Replace("%2B", string.Empty).Replace("-", string.Empty);
 		foreach (JSONNode jPlayer in jArrPlayers)
         {
-			GameObject newListItem = Instantiate(BtnTemplate) as GameObject;
+			GameObject newListItem = Instantiate(BtnTemplate);
             newListItem.SetActive(true);
             newListItem.transform.SetParent(BtnTemplate.transform.parent, false);
 			newListItem.transform.Find("Text1").GetComponent<Text>().text = (string)jPlayer["name"]; //Player name
@@ -531,7 +531,7 @@ public class Leaderboard: MonoBehaviour
         //Create buttons
         foreach (JSONNode jPlayer in jArrPlayers)
         {
-            GameObject newListItem = Instantiate(BtnTemplate) as GameObject;
+            GameObject newListItem = Instantiate(BtnTemplate);
             newListItem.SetActive(true);
             newListItem.transform.SetParent(BtnTemplate.transform.parent, false);
 			newListItem.transform.Find("Text1").GetComponent<Text>().text = (string)jPlayer["name"]; //Player name

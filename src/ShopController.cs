@@ -214,7 +214,7 @@ public class ShopController : MonoBehaviour
 			// Categories with no usable variants get no button. Every later loop repeats this same
 			// check before indexing armButtons.
 			if (item == null || aVariants[item.ID].Count == 0) continue;
-			var g = Instantiate (shopArmorItemTemplate) as GameObject;
+			var g = Instantiate (shopArmorItemTemplate);
 			g.name = item.Name;
 			
 			g.transform.localScale = Vector3.one;
@@ -502,7 +502,7 @@ public class ShopController : MonoBehaviour
 			SkinsContainer.SetActive(true);
 			SkinElements = new Image[shopArmSkins.Count];
 			for (int i=0; i<shopArmSkins.Count; i++) {
-				var elementItem = Instantiate (parentCarousel.Find("element").gameObject) as GameObject;
+				var elementItem = Instantiate (parentCarousel.Find("element").gameObject);
 				elementItem.transform.localScale = Vector3.one;
 				elementItem.transform.position = Vector3.zero;
 				elementItem.transform.SetParent (parentCarousel, false);
@@ -529,7 +529,7 @@ public class ShopController : MonoBehaviour
 			SkinsContainer.SetActive(true);
 			SkinElements = new Image[shopWeapSkins.Count];
 			for (int i=0; i<shopWeapSkins.Count; i++) {
-				var elementItem = Instantiate (parentCarousel.Find("element").gameObject) as GameObject;
+				var elementItem = Instantiate (parentCarousel.Find("element").gameObject);
 				elementItem.transform.localScale = Vector3.one;
 				elementItem.transform.position = Vector3.zero;
 				elementItem.transform.SetParent (parentCarousel, false);
@@ -557,7 +557,7 @@ public class ShopController : MonoBehaviour
 			VariantsContainer.SetActive(true);
 			VariantElements = new Image[shopArmVars.Count];
 			for (int i=0; i<shopArmVars.Count; i++) {
-				var elementItem = Instantiate (parentCarousel.Find("element").gameObject) as GameObject;
+				var elementItem = Instantiate (parentCarousel.Find("element").gameObject);
 				elementItem.transform.localScale = Vector3.one;
 				elementItem.transform.position = Vector3.zero;
 				elementItem.transform.SetParent (parentCarousel, false);
@@ -585,7 +585,7 @@ public class ShopController : MonoBehaviour
 			VariantsContainer.SetActive(true);
 			VariantElements = new Image[shopWeapVars.Count];
 			for (int i=0; i<shopWeapVars.Count; i++) {
-				var elementItem = Instantiate (parentCarousel.Find("element").gameObject) as GameObject;
+				var elementItem = Instantiate (parentCarousel.Find("element").gameObject);
 				elementItem.transform.localScale = Vector3.one;
 				elementItem.transform.position = Vector3.zero;
 				elementItem.transform.SetParent (parentCarousel, false);
@@ -751,7 +751,7 @@ public class ShopController : MonoBehaviour
 		weapButtons = new GameObject[weap.Count];
 		foreach (var item in weap.Values) {
 			if (item == null || wVariants[item.ID].Count == 0) continue;
-			var g = Instantiate (shopWeaponItemTemplate) as GameObject;
+			var g = Instantiate (shopWeaponItemTemplate);
 			g.name = item.Name;
 
 			g.transform.localScale = Vector3.one;
@@ -780,7 +780,7 @@ public class ShopController : MonoBehaviour
 		shieldButtons = new GameObject[shields.Length];
 		foreach (var item in shields) {
 			// Shield buttons reuse the armour template and sit in the armour list.
-			var g = Instantiate (shopArmorItemTemplate) as GameObject;
+			var g = Instantiate (shopArmorItemTemplate);
 			g.name = item.Name;
 			
 			g.transform.localScale = Vector3.one;
@@ -820,7 +820,7 @@ public class ShopController : MonoBehaviour
 		selectedTrinket = null;
 		trinketButtons = new GameObject[trinkets.Length];
 		foreach (var item in trinkets) {
-			var g = Instantiate (shopTrinketItemTemplate) as GameObject;
+			var g = Instantiate (shopTrinketItemTemplate);
 			g.name = item.Name;
 			
 			g.transform.localScale = Vector3.one;
@@ -863,7 +863,7 @@ public class ShopController : MonoBehaviour
 		selectedPotion = null;
 		potionButtons = new GameObject[potions.Length];
 		foreach (var item in potions) {
-			var g = Instantiate (shopPotionItemTemplate) as GameObject;
+			var g = Instantiate (shopPotionItemTemplate);
 			g.name = item.Name;
 			
 			g.transform.localScale = Vector3.one;
@@ -1505,23 +1505,22 @@ public class ShopController : MonoBehaviour
 		foreach (int? index in charCtrl.potionIndex) {
 			mod += potions [index.Value].Modifiers;
 		}
-		Modifier tottrins = new Modifier(0,0,0,0,0,0);
+		Modifier trinketTotal = new Modifier(0,0,0,0,0,0);
 		if(charCtrl.trinketIndex != null) {
-			tottrins += trinkets[charCtrl.trinketIndex.Value].Modifiers;
+			trinketTotal += trinkets[charCtrl.trinketIndex.Value].Modifiers;
 		}
 		for (int i = 0; i < potions.Length; i++) {
 			// A potion's button is turned off only when none of its six stats beats the larger of
 			// two totals: everything already drunk, and the worn trinket. For example, with drunk
 			// HP 10 and trinket HP 15, a potion giving HP 12 and nothing else stays disabled,
-			// while one giving HP 20 stays clickable. Note that the flag named "enabled" actually
-			// means redundant, and the assignment below inverts it.
-			bool enabled =  potions[i].Modifiers.HP <= ((mod.HP > tottrins.HP)?mod.HP:tottrins.HP) && 
-				       potions[i].Modifiers.DamageReduction <= ((mod.DamageReduction > tottrins.DamageReduction)?mod.DamageReduction:tottrins.DamageReduction) &&
-				       potions[i].Modifiers.Damage <= ((mod.Damage > tottrins.Damage)?mod.Damage:tottrins.Damage) &&
-					   potions[i].Modifiers.Power <= ((mod.Power > tottrins.Power)?mod.Power:tottrins.Power) &&
-						potions[i].Modifiers.Wit <= ((mod.Wit > tottrins.Wit)?mod.Wit:tottrins.Wit) &&
-					   potions[i].Modifiers.Cunning <= ((mod.Cunning > tottrins.Cunning)?mod.Cunning:tottrins.Cunning);
-			potionButtons[i].GetComponent<Button>().interactable = !enabled;
+			// while one giving HP 20 stays clickable.
+			bool redundant =  potions[i].Modifiers.HP <= ((mod.HP > trinketTotal.HP)?mod.HP:trinketTotal.HP) && 
+				       potions[i].Modifiers.DamageReduction <= ((mod.DamageReduction > trinketTotal.DamageReduction)?mod.DamageReduction:trinketTotal.DamageReduction) &&
+				       potions[i].Modifiers.Damage <= ((mod.Damage > trinketTotal.Damage)?mod.Damage:trinketTotal.Damage) &&
+					   potions[i].Modifiers.Power <= ((mod.Power > trinketTotal.Power)?mod.Power:trinketTotal.Power) &&
+						potions[i].Modifiers.Wit <= ((mod.Wit > trinketTotal.Wit)?mod.Wit:trinketTotal.Wit) &&
+					   potions[i].Modifiers.Cunning <= ((mod.Cunning > trinketTotal.Cunning)?mod.Cunning:trinketTotal.Cunning);
+			potionButtons[i].GetComponent<Button>().interactable = !redundant;
 		}
 	}
 
@@ -1537,13 +1536,13 @@ public class ShopController : MonoBehaviour
 			// A trinket's button is turned off when every stat it gives is already matched by the
 			// summed drunk potions. The worn trinket is not part of this comparison. With nothing
 			// drunk, any trinket that has a positive stat stays clickable.
-			bool enabled = trinkets[i].Modifiers.HP <= mod.HP && 
+			bool redundant = trinkets[i].Modifiers.HP <= mod.HP && 
 					trinkets[i].Modifiers.DamageReduction <= mod.DamageReduction && 
 					trinkets[i].Modifiers.Damage <= mod.Damage &&
 					trinkets[i].Modifiers.Power <= mod.Power &&
 					trinkets[i].Modifiers.Wit <= mod.Wit &&
 					trinkets[i].Modifiers.Cunning <= mod.Cunning;
-			trinketButtons[i].GetComponent<Button>().interactable = !enabled;
+			trinketButtons[i].GetComponent<Button>().interactable = !redundant;
 		}
 	}
 	
@@ -1603,7 +1602,7 @@ public class ShopController : MonoBehaviour
 
 			foreach (GameObject item in armorPrefabs) {
 				if(item.name == selectedArm.Variant.ModelName){
-					GameObject g = Instantiate(item) as GameObject;
+					GameObject g = Instantiate(item);
 					// The first material seen for each variant is cached. Selecting "Base" after a
 					// skin restores it, even though the live renderer's material was replaced.
 					if (!baseArmSkins.ContainsKey (selectedArm.Variant.ID)) {
@@ -1689,9 +1688,9 @@ public class ShopController : MonoBehaviour
 					GameObject g;
 					// Thrown weapons preview only their "Weapon" child.
 					if(selectedWeap.Category.Throw) {
-						g = Instantiate(item.transform.Find("Weapon").gameObject) as GameObject;
+						g = Instantiate(item.transform.Find("Weapon").gameObject);
 					} else {
-						g = Instantiate(item) as GameObject;
+						g = Instantiate(item);
 					}
 					if (!baseWeapSkins.ContainsKey (selectedWeap.Variant.ID)) {
 						if (g.GetComponent<Renderer>() != null) {
@@ -1714,19 +1713,19 @@ public class ShopController : MonoBehaviour
                     if (selectedWeap.Category.Handle == HandleType.BOW) {
                         // Bows also preview their "Back" part, shifted half a unit to the right
                         // and attached to the main model.
-                        GameObject g2 = Instantiate(item.transform.Find("Back").gameObject) as GameObject;
-                        if (g2.GetComponent<Renderer>() != null)
+                        GameObject back = Instantiate(item.transform.Find("Back").gameObject);
+                        if (back.GetComponent<Renderer>() != null)
                         {
-                            g2.GetComponent<Renderer>().material = (shopWeapSkins[skinIndex] == null) ?
+                            back.GetComponent<Renderer>().material = (shopWeapSkins[skinIndex] == null) ?
                                 baseWeapSkins[selectedWeap.Variant.ID] : selectedWeap.Skin.Material;
                         }
                         else
                         {
-                            g2.GetComponentInChildren<Renderer>().material = (shopWeapSkins[skinIndex] == null) ?
+                            back.GetComponentInChildren<Renderer>().material = (shopWeapSkins[skinIndex] == null) ?
                                 baseWeapSkins[selectedWeap.Variant.ID] : selectedWeap.Skin.Material;
                         }
-                        g2.transform.localPosition += Vector3.right * 0.5f;
-                        g2.transform.SetParent(g.transform);
+                        back.transform.localPosition += Vector3.right * 0.5f;
+                        back.transform.SetParent(g.transform);
                     }
                     g.name = item.name + "_preview";
 					foreach (Transform child in g.GetComponentsInChildren<Transform>()) {
@@ -1753,7 +1752,7 @@ public class ShopController : MonoBehaviour
 			// Find now the value of the modifier for the scale of the shown variants
 			foreach (GameObject item in weaponPrefabs) {
 				if(item.name == shields[index].ModelName){
-					GameObject g = Instantiate(item) as GameObject;
+					GameObject g = Instantiate(item);
 					var localScale = g.transform.localScale;
 					float scale = localScale.x * shields[index].ScaX;
 					
@@ -1780,7 +1779,7 @@ public class ShopController : MonoBehaviour
 			// Find the prefab of the selected trinket
 			foreach (GameObject item in trinketPrefabs) {
 				if(item.name == trinkets[index].ModelName){
-					GameObject g = Instantiate(item) as GameObject;
+					GameObject g = Instantiate(item);
 					g.name = item.name + "_preview";
 					g.transform.localScale = Vector3.one * 64;
 					// The "Cake" model is about ten times larger at import than other trinkets, so
@@ -1803,7 +1802,7 @@ public class ShopController : MonoBehaviour
 			// Find the prefab of the selected potion
 			foreach (GameObject item in potionPrefabs) {
 				if(item.name == potions[index].ModelName){
-					GameObject g = Instantiate(item) as GameObject;
+					GameObject g = Instantiate(item);
 					g.name = item.name + "_preview";
 					g.transform.localScale = Vector3.one * 42;
 					g.transform.position = previewSpot.transform.position;
@@ -1968,12 +1967,12 @@ public class ShopController : MonoBehaviour
 		}
 
 		// Load external expansions
-		var ObjArr = Resources.LoadAll<GameObject> ("DLC/AVariants");
+		var expansionPrefabs = Resources.LoadAll<GameObject> ("DLC/AVariants");
 		// Prefabs found under DLC/AVariants are added to the end of the Inspector array. The
 		// character controller is given the same enlarged array so it can find the same models.
 		int l = armorPrefabs.Length;
-		Array.Resize<GameObject> (ref armorPrefabs, l + ObjArr.Length);
-		Array.Copy (ObjArr, 0, armorPrefabs, l, ObjArr.Length);
+		Array.Resize<GameObject> (ref armorPrefabs, l + expansionPrefabs.Length);
+		Array.Copy (expansionPrefabs, 0, armorPrefabs, l, expansionPrefabs.Length);
 		charCtrl.armorPrefabs = armorPrefabs;
 	}
 
@@ -2060,12 +2059,12 @@ public class ShopController : MonoBehaviour
 		}
 
 		// Load external expansions
-		var ObjArr = Resources.LoadAll<GameObject> ("DLC/WVariants");
+		var expansionPrefabs = Resources.LoadAll<GameObject> ("DLC/WVariants");
 		// Prefabs found under DLC/WVariants are added to the end of the weapon prefab array and
 		// shared with the character controller.
 		int l = weaponPrefabs.Length;
-		Array.Resize<GameObject> (ref weaponPrefabs, l + ObjArr.Length);
-		Array.Copy (ObjArr, 0, weaponPrefabs, l, ObjArr.Length);
+		Array.Resize<GameObject> (ref weaponPrefabs, l + expansionPrefabs.Length);
+		Array.Copy (expansionPrefabs, 0, weaponPrefabs, l, expansionPrefabs.Length);
 		charCtrl.weaponPrefabs = weaponPrefabs;
 	}
 
