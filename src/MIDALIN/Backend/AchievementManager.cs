@@ -58,22 +58,22 @@ namespace MIDALIN.Backend {
         private void ImportTexts() {
             string lang = Locale.CurrentLanguage.ToString();
 
-            List<Dictionary<string, object>> data1 = CSVReader.Read("Localization/QuestAchievements");
+            List<Dictionary<string, object>> questAchievements = CSVReader.Read("Localization/QuestAchievements");
 
             questAchievementTexts.Clear();
 
-            for (int i = 0; i < data1.Count; i++) {
+            for (int i = 0; i < questAchievements.Count; i++) {
                 // The CSV needs one column per language named exactly like Locale.CurrentLanguage.
                 // A duplicate ID throws from Dictionary.Add.
-                questAchievementTexts.Add(int.Parse( data1[i]["ID"].ToString() ), data1[i][lang].ToString());
+                questAchievementTexts.Add(int.Parse( questAchievements[i]["ID"].ToString() ), questAchievements[i][lang].ToString());
             }
 
-            List<Dictionary<string, object>> data2 = CSVReader.Read("Localization/GenericAchievements");
+            List<Dictionary<string, object>> genericAchievements = CSVReader.Read("Localization/GenericAchievements");
 
             genericAchievementTexts.Clear();
 
-            for (int i = 0; i < data2.Count; i++) {
-                genericAchievementTexts.Add(int.Parse( data2[i]["ID"].ToString() ), data2[i][lang].ToString());
+            for (int i = 0; i < genericAchievements.Count; i++) {
+                genericAchievementTexts.Add(int.Parse( genericAchievements[i]["ID"].ToString() ), genericAchievements[i][lang].ToString());
             }
         }
 

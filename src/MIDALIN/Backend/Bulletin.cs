@@ -77,13 +77,13 @@ namespace MIDALIN.Backend {
                 var childObj = child as Transform;
                 if (childObj == BtnTemplate.transform) continue;
 
-                Destroy(((Transform)childObj).gameObject);
+                Destroy(childObj.gameObject);
             }
 
             for (int i = 0; i < articles.Count; i++) {
                 var article = articles[i];
 
-                GameObject go = Instantiate(BtnTemplate) as GameObject;
+                GameObject go = Instantiate(BtnTemplate);
 
                 go.SetActive(true);
                 go.transform.SetParent(BtnTemplate.transform.parent, false);

@@ -43,8 +43,8 @@ namespace MIDALIN.Backend {
                 throw new Exception("Missing quest file");
             }
             using(var fs = new StreamReader(cachedResource[uuid])) {
-                var parser_t = new DefaultQuestParser(fs);
-                return parser_t.DeepParse();
+                var parser = new DefaultQuestParser(fs);
+                return parser.DeepParse();
             }
         }
 
@@ -58,12 +58,12 @@ namespace MIDALIN.Backend {
             if(!cachedResource.ContainsKey(uuid)) {
                 throw new Exception("Missing quest file");
             }
-            var path_t = Path.GetDirectoryName(cachedResource[uuid]);
-            var filename_t = Path.GetFileNameWithoutExtension(cachedResource[uuid]);
+            var directory = Path.GetDirectoryName(cachedResource[uuid]);
+            var fileName = Path.GetFileNameWithoutExtension(cachedResource[uuid]);
 
             // The .jax file must share the .midalin file's directory and base name. If it is missing,
             // the constructor throws.
-            using(var parser = new AuxFileParser(path_t + "/" + filename_t + ".jax")) {
+            using(var parser = new AuxFileParser(directory + "/" + fileName + ".jax")) {
                 return parser.Parse();
             }
         }
@@ -85,8 +85,8 @@ namespace MIDALIN.Backend {
             foreach(var file in files) {
                 if(Path.GetExtension(file.Name) == ".midalin") {
                     using(var fs = new StreamReader(file.FullName)) {
-                        var parser_t = new DefaultQuestParser(fs);
-                        response.Add(parser_t.ShallowParse());
+                        var parser = new DefaultQuestParser(fs);
+                        response.Add(parser.ShallowParse());
                         // If two files share a UUID, the first path stays cached, but both quests
                         // are still added to the list.
                         if(!cachedResource.ContainsKey(response.Last().UUID)) {

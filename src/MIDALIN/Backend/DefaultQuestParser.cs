@@ -678,37 +678,37 @@ namespace MIDALIN.Backend
         /// </summary>
         private void ParseAdvancedDirectSituation(Dictionary<string, string> data)
         {
-            Interaction int_1 = new Interaction(string.IsNullOrEmpty(data["defIntTxt"]) || data["defIntTxt"] == "-1" ? Locale._("Continue") : data["defIntTxt"]);
+            Interaction interaction = new Interaction(string.IsNullOrEmpty(data["defIntTxt"]) || data["defIntTxt"] == "-1" ? Locale._("Continue") : data["defIntTxt"]);
             int labelId = Int32.Parse(data["label.id"]);
-            int_1.ItemId = labelId;
+            interaction.ItemId = labelId;
 
             if (data.ContainsKey("situation.store") && bool.Parse(data["situation.store"]))
             {
-                int_1.Uuid = new Guid(data["store_uuid"]);
+                interaction.Uuid = new Guid(data["store_uuid"]);
             }
 
             // Handle animations
             if (data.ContainsKey("animation.succ"))
             {
-                int_1.SuccAnimation.SelectedValue = int.Parse(data["animation.succ"]);
+                interaction.SuccAnimation.SelectedValue = int.Parse(data["animation.succ"]);
             }
 
             if (data.ContainsKey("animation.fail"))
             {
-                int_1.FailAnimation.SelectedValue = int.Parse(data["animation.fail"]);
+                interaction.FailAnimation.SelectedValue = int.Parse(data["animation.fail"]);
             }
 
-            interactions.Add(labelId, int_1);
+            interactions.Add(labelId, interaction);
             ConnectOutgoing(data, int_succSit, "sit.succsitid", labelId);
             ConnectOutgoing(data, int_failSit, "sit.failsitid", labelId);
             ConnectIncoming(data, int_check, "sit.checkid", labelId);
             ConnectIncoming(data, int_onSucc, "sit.onsuccid", labelId);
             ConnectIncoming(data, int_onFail, "sit.onfailid", labelId);
 
-            Situation sit_1 = new Situation(data["description"], Guid.Empty);
-            sit_1.NodeId = labelId;
+            Situation sit = new Situation(data["description"], Guid.Empty);
+            sit.NodeId = labelId;
 
-            situations.Add(labelId, sit_1);
+            situations.Add(labelId, sit);
             int0.Add(new Tuple<int>(labelId, labelId));
         }
 
@@ -970,28 +970,28 @@ namespace MIDALIN.Backend
         /// </summary>
         private void ParseInteraction(Dictionary<string, string> data)
         {
-            Interaction int_1 = new Interaction(data["int.description"]);
+            Interaction interaction = new Interaction(data["int.description"]);
             int labelId = Int32.Parse(data["label.id"]);
-            int_1.ItemId = labelId;
+            interaction.ItemId = labelId;
 
             if (data.ContainsKey("interaction.store") && bool.Parse(data["interaction.store"]))
             {
-                int_1.Uuid = new Guid(data["store_uuid"]);
+                interaction.Uuid = new Guid(data["store_uuid"]);
             }
             
             // Handle animations
             if (data.ContainsKey("animation.succ"))
             {
-                int_1.SuccAnimation.SelectedValue = int.Parse(data["animation.succ"]);
+                interaction.SuccAnimation.SelectedValue = int.Parse(data["animation.succ"]);
             }
 
             if (data.ContainsKey("animation.fail"))
             {
-                int_1.FailAnimation.SelectedValue = int.Parse(data["animation.fail"]);
+                interaction.FailAnimation.SelectedValue = int.Parse(data["animation.fail"]);
             }
 
-            interactions.Add(labelId, int_1);
-            int_1.Once = Boolean.Parse(data["visit_once"]);
+            interactions.Add(labelId, interaction);
+            interaction.Once = Boolean.Parse(data["visit_once"]);
             ConnectOutgoing(data, int_succSit, "int.succsitid", labelId);
             ConnectOutgoing(data, int_failSit, "int.failsitid", labelId);
             ConnectIncoming(data, int_preReq, "int.prereqid", labelId);

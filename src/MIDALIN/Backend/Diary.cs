@@ -60,11 +60,11 @@ namespace MIDALIN.Backend {
             foreach (var child in BtnTemplate.transform.parent) {
                 var childObj = child as Transform;
                 if (childObj == BtnTemplate.transform) continue;
-                Destroy(((Transform)childObj).gameObject);
+                Destroy(childObj.gameObject);
             }
 
             for (int i = 0; i < _questResults.Count; i++) {
-                GameObject go = Instantiate(BtnTemplate) as GameObject;
+                GameObject go = Instantiate(BtnTemplate);
                 go.SetActive(true);
                 go.transform.SetParent(BtnTemplate.transform.parent, false);
                 go.transform.Find("Text").GetComponent<Text>().text = _questResults[i].Title;
@@ -107,15 +107,15 @@ namespace MIDALIN.Backend {
 
         public void Deserialize(JSONArray jDiary, QuestManager questManager) {
             for (int i = 0; i < jDiary.Count; i++) {
-                var uuid_qid = new System.Guid(jDiary[i]["qid"].Value);
+                var questUuid = new System.Guid(jDiary[i]["qid"].Value);
                 var result = (Quest.State)jDiary[i]["r"].AsInt;
-                var quest = questManager.GetQuest(uuid_qid);
+                var quest = questManager.GetQuest(questUuid);
 
                 // Entries whose quest no longer exists are left out silently, and they then
                 // disappear at the next save.
                 if (quest != null) //has not been deleted
                     _questResults.Add(new QuestResult {
-                        QuestUUID = uuid_qid,
+                        QuestUUID = questUuid,
                         NodeId = jDiary[i]["nid"].AsInt,
                         Result = result,
                         IsAltDesc = jDiary[i]["ad"].AsBool,

@@ -73,7 +73,6 @@ namespace MIDALIN.Backend {
 		}
 		
 		public static string DecryptTextAssetResource(string path) {
-			string returnValue;
 			TextAsset asset = Resources.Load("Protected/" + path) as TextAsset;
 			MemoryStream sourceStream = new MemoryStream(Convert.FromBase64String(asset.text));
 			RijndaelManaged alg = new RijndaelManaged();
@@ -91,8 +90,7 @@ namespace MIDALIN.Backend {
 			byte[] data = destinationStream.ToArray();
 			
 			destinationStream.Close();
-			returnValue = Encoding.UTF8.GetString(data);
-			return returnValue;
+			return Encoding.UTF8.GetString(data);
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace MIDALIN.Backend
 			// Only this constructor and Deserialize record the value to restore, so Revert after the
 			// index or label constructors sets the Ref to null. A copy is kept, since Compute changes
 			// the selection on the value it reads.
-			originalValue = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(true);
+			originalValue = ((CustomEnum)lhs.Value).Clone(true);
 			this.opt = opt;
 			this.rhs = rhs;
         }
@@ -34,7 +34,7 @@ namespace MIDALIN.Backend
 
 			// Cloning the current value gives the right-hand side the same set of entries, so only
 			// the selected index needs setting.
-			rhs = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(false);
+			rhs = ((CustomEnum)lhs.Value).Clone(false);
 			rhs.SelectedValue = enumIndex;
         }
 
@@ -43,7 +43,7 @@ namespace MIDALIN.Backend
 			this.lhs = lhs;
 			this.opt = opt;
 
-			rhs = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(false);
+			rhs = ((CustomEnum)lhs.Value).Clone(false);
 			rhs.SelectedValue = rhs[enumLabel];
 		}
 
@@ -66,7 +66,7 @@ namespace MIDALIN.Backend
         {
 			// Changes the selection on the value read from the Ref, then stores a clone back into
 			// the Ref.
-			CustomEnum value = (CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum));
+			CustomEnum value = (CustomEnum)lhs.Value;
             switch (opt)
             {
 				case Operator.ASSIGN:
@@ -115,7 +115,7 @@ namespace MIDALIN.Backend
         {
 			string[] parts = obj.Split(' ');
 			lhs = Ref.RefList[int.Parse(parts[0])];
-			originalValue = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(true);
+			originalValue = ((CustomEnum)lhs.Value).Clone(true);
 			opt = (Operator)Enum.Parse(typeof(Operator), parts[1]);
 			CustomEnum ce = EnumManager.Get(int.Parse(parts[2]));
 			ce.SelectedValue = int.Parse(parts[3]);

@@ -25,7 +25,7 @@ namespace MIDALIN.Backend
 			this.opt = opt;
 
 			// Cloned from the current value so the comparison uses the same set of entries.
-			rhs = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(false);
+			rhs = ((CustomEnum)lhs.Value).Clone(false);
 			rhs.SelectedValue = enumIndex;
 		}
 
@@ -34,7 +34,7 @@ namespace MIDALIN.Backend
 			this.lhs = lhs;
 			this.opt = opt;
 
-			rhs = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(false);
+			rhs = ((CustomEnum)lhs.Value).Clone(false);
 			rhs.SelectedValue = rhs[enumLabel];
 		}
 
@@ -44,7 +44,7 @@ namespace MIDALIN.Backend
 		/// <returns>The result of the check.</returns>
 		public bool Evaluate()
 		{
-			CustomEnum value = (CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum));
+			CustomEnum value = (CustomEnum)lhs.Value;
 			switch (opt)
 			{
 				case Operator.EQUALS:

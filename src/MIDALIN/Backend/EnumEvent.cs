@@ -22,14 +22,14 @@ namespace MIDALIN.Backend
 		public EnumEvent(Ref lhs, int selectedIndex)
         {
 			this.lhs = lhs;
-			rhs = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(false);
+			rhs = ((CustomEnum)lhs.Value).Clone(false);
 			rhs.SelectedValue = selectedIndex;
         }
 
 		public EnumEvent(Ref lhs, string selectedLabel)
         {
 			this.lhs = lhs;
-			rhs = ((CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum))).Clone(false);
+			rhs = ((CustomEnum)lhs.Value).Clone(false);
 			rhs.SelectedValue = rhs[selectedLabel];
 		}
 
@@ -40,7 +40,7 @@ namespace MIDALIN.Backend
 		{
 			// Same update as EnumAction.Compute with ASSIGN: the selection changes, then a clone
 			// is stored back into the Ref.
-			CustomEnum value = (CustomEnum)Convert.ChangeType(lhs.Value, typeof(CustomEnum));
+			CustomEnum value = (CustomEnum)lhs.Value;
 			value.SelectedValue = rhs.SelectedValue;
 			lhs.Value = value.Clone(true);
 		}

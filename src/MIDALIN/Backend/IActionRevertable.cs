@@ -2,9 +2,6 @@ namespace MIDALIN.Backend
 {
     public interface IActionRevertable
     {
-        /// <summary>
-        /// Spelled Revertible, not Revertable; implementers must match this name.
-        /// </summary>
         bool Revertible { get; set; }
         void Revert();
 

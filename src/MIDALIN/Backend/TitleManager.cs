@@ -119,8 +119,8 @@ namespace MIDALIN.Backend {
 		/// </summary>
 		private void ImportTexts() {
 			// Import localization data for everything title related
-			var sg = Locale.CurrentLanguage.ToString() + "_M";
-			var sgi = Locale.CurrentLanguage.ToString() + "_F";
+			var maleColumn = Locale.CurrentLanguage.ToString() + "_M";
+			var femaleColumn = Locale.CurrentLanguage.ToString() + "_F";
 
 			// Each table is cleared before reloading, because Add would throw on IDs already
 			// present from an earlier language.
@@ -129,8 +129,8 @@ namespace MIDALIN.Backend {
 				baseTitleTexts.Add(
 					int.Parse(line["ID"].ToString()), 
 					new StringTuple { 
-						T1 = line[sg].ToString(), 
-						T2 = line[sgi].ToString() == string.Empty ? line[sg].ToString() : line[sgi].ToString()
+						T1 = line[maleColumn].ToString(), 
+						T2 = line[femaleColumn].ToString() == string.Empty ? line[maleColumn].ToString() : line[femaleColumn].ToString()
 					}); // Use male title if female title is unavailbale
 			}
 			earnableTitleTexts.Clear();
@@ -138,8 +138,8 @@ namespace MIDALIN.Backend {
 				earnableTitleTexts.Add(
 					int.Parse(line["ID"].ToString()),
 					new StringTuple {
-						T1 = line[sg].ToString(),
-						T2 = line[sgi].ToString() == string.Empty ? line[sg].ToString() : line[sgi].ToString()
+						T1 = line[maleColumn].ToString(),
+						T2 = line[femaleColumn].ToString() == string.Empty ? line[maleColumn].ToString() : line[femaleColumn].ToString()
 					});
 			}
 			genericTitleTexts.Clear();
@@ -147,8 +147,8 @@ namespace MIDALIN.Backend {
 				genericTitleTexts.Add(
 					int.Parse(line["ID"].ToString()),
 					new StringTuple {
-						T1 = line[sg].ToString(),
-						T2 = line[sgi].ToString() == string.Empty ? line[sg].ToString() : line[sgi].ToString()
+						T1 = line[maleColumn].ToString(),
+						T2 = line[femaleColumn].ToString() == string.Empty ? line[maleColumn].ToString() : line[femaleColumn].ToString()
 					});
 			}
 		}
