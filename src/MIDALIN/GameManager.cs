@@ -306,10 +306,10 @@ namespace MIDALIN
 				// As with the sound, a "+" in the text picks the buff template, otherwise the
 				// debuff one.
 				if (el.ToString ().Contains ("+")) {
-					buff = GameObject.Instantiate (BuffTemplate) as GameObject;
+					buff = GameObject.Instantiate (BuffTemplate);
 				}
 				else {
-					buff = GameObject.Instantiate (DebuffTemplate) as GameObject;
+					buff = GameObject.Instantiate (DebuffTemplate);
 				}
 				buff.SetActive (true);
 				buff.transform.SetParent (ModifiersPanel.transform, false);
@@ -318,10 +318,10 @@ namespace MIDALIN
 			foreach (StagedAction<EnumAction> el in StagedAction<EnumAction>.Stage) {
 				GameObject buff;
 				if (el.ToString ().Contains ("+")) {
-					buff = GameObject.Instantiate (BuffTemplate) as GameObject;
+					buff = GameObject.Instantiate (BuffTemplate);
 				}
 				else {
-					buff = GameObject.Instantiate (DebuffTemplate) as GameObject;
+					buff = GameObject.Instantiate (DebuffTemplate);
 				}
 				buff.SetActive (true);
 				buff.transform.SetParent (ModifiersPanel.transform, false);
@@ -920,7 +920,7 @@ namespace MIDALIN
 		/// before the scale resets and the choice resolves. Only this first option raises
 		/// PlayerFighting before choosing.
 		/// </summary>
-		System.Collections.IEnumerator bind1 () {
+		System.Collections.IEnumerator ChooseOption0 () {
 			yield return new WaitForSeconds (0.25f);
 			opt0.transform.localScale = Vector3.one;
 			if (CurrentSit.IsInteractionAvailable (0)) {
@@ -948,7 +948,7 @@ namespace MIDALIN
 			Display ();
 		}
 
-		System.Collections.IEnumerator bind2 () {
+		System.Collections.IEnumerator ChooseOption1 () {
 			yield return new WaitForSeconds (0.25f);
 			opt1.transform.localScale = Vector3.one;
 			if (CurrentSit.IsInteractionAvailable (1)) {
@@ -968,7 +968,7 @@ namespace MIDALIN
 			Display ();
 		}
 
-		System.Collections.IEnumerator bind3 () {
+		System.Collections.IEnumerator ChooseOption2 () {
 			yield return new WaitForSeconds (0.25f);
 			opt2.transform.localScale = Vector3.one;
 			if (CurrentSit.IsInteractionAvailable (2)) {
@@ -988,7 +988,7 @@ namespace MIDALIN
 			Display ();
 		}
 
-		System.Collections.IEnumerator bind4 () {
+		System.Collections.IEnumerator ChooseOption3 () {
 			yield return new WaitForSeconds (0.25f);
 			opt3.transform.localScale = Vector3.one;
 			if (CurrentSit.IsInteractionAvailable (3)) {
@@ -1049,19 +1049,19 @@ namespace MIDALIN
 			opt3.onClick.RemoveAllListeners ();
 			opt0.onClick.AddListener (delegate {
 				StartCoroutine (WaitBetweenClicks ());
-				StartCoroutine ("bind1");
+				StartCoroutine ("ChooseOption0");
 			});
 			opt1.onClick.AddListener (delegate {
 				StartCoroutine (WaitBetweenClicks ());
-				StartCoroutine ("bind2");
+				StartCoroutine ("ChooseOption1");
 			});
 			opt2.onClick.AddListener (delegate {
 				StartCoroutine (WaitBetweenClicks ());
-				StartCoroutine ("bind3");
+				StartCoroutine ("ChooseOption2");
 			});
 			opt3.onClick.AddListener (delegate {
 				StartCoroutine (WaitBetweenClicks ());
-				StartCoroutine ("bind4");
+				StartCoroutine ("ChooseOption3");
 			});
 
 			this.UpdateModifierList ();
@@ -1178,7 +1178,7 @@ namespace MIDALIN
 			// One icon is cloned per point of challenge rating after the old ones are cleared. A
 			// rating of 0 or less leaves none.
 			for (int i = 0; i < cr; i++) {
-				GameObject o = GameObject.Instantiate (CRTemplate) as GameObject;
+				GameObject o = GameObject.Instantiate (CRTemplate);
 				o.SetActive (true);
 				o.transform.SetParent (CRTemplate.transform.parent, false);
 			}
@@ -1350,25 +1350,25 @@ namespace MIDALIN
 						+Locale.@_("Immersive")+": "+(immersiveMode?"On":"Off")+System.Environment.NewLine+System.Environment.NewLine;
 				}
 				if(profiles[i]["unlocks"] != null) {
-					int stRace = 0; // UNLOCKS
-					JSONArray sUs = profiles [i] ["unlocks"]["stored_race"].AsArray;
-					for (int j = 0; j < sUs.Count; j++) {
-						if (sUs [j].AsBool) {
-							stRace++;
+					int unlockedRaces = 0; // UNLOCKS
+					JSONArray storedUnlocks = profiles [i] ["unlocks"]["stored_race"].AsArray;
+					for (int j = 0; j < storedUnlocks.Count; j++) {
+						if (storedUnlocks [j].AsBool) {
+							unlockedRaces++;
 						}
 					}
-					int stBackg = 0;
-					sUs = profiles [i] ["unlocks"]["stored_background"].AsArray;
-					for (int j = 0; j < sUs.Count; j++) {
-						if (sUs [j].AsBool) {
-							stBackg++;
+					int unlockedBackgrounds = 0;
+					storedUnlocks = profiles [i] ["unlocks"]["stored_background"].AsArray;
+					for (int j = 0; j < storedUnlocks.Count; j++) {
+						if (storedUnlocks [j].AsBool) {
+							unlockedBackgrounds++;
 						}
 					}
 					// Unlock counts are shown when a character exists or when more than one race
 					// or background is unlocked.
-					if (profiles [i] ["char"] != null || stRace > 1 || stBackg > 1) {
-						this.TxtProfileInfos[i].text +=Locale.@_("Unlocked Races")+": "+stRace + 
-							System.Environment.NewLine+System.Environment.NewLine + Locale.@_("Unlocked Backgrounds")+": " + stBackg
+					if (profiles [i] ["char"] != null || unlockedRaces > 1 || unlockedBackgrounds > 1) {
+						this.TxtProfileInfos[i].text +=Locale.@_("Unlocked Races")+": "+unlockedRaces + 
+							System.Environment.NewLine+System.Environment.NewLine + Locale.@_("Unlocked Backgrounds")+": " + unlockedBackgrounds
 							+System.Environment.NewLine+System.Environment.NewLine;
 					}
 				}

@@ -24,7 +24,7 @@ namespace MIDALIN.Entity {
 		
 		public override void ReceiveDamage(int amount, DamageType type) {
 			CurrentHP -= amount;
-			float percentage = (float)CurrentHP / (float)MaxHP;
+			float percentage = (float)CurrentHP / MaxHP;
 			if (percentage >= .75f && percentage < 1f) { CurrentCondition = Condition.SCRATCHED; }
 			else if (percentage >= .5f && percentage < .75f) { CurrentCondition = Condition.BLEEDING; }
 			else if (percentage >= .25f && percentage < .5f) { CurrentCondition = Condition.WOUNDED; }

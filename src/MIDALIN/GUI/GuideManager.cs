@@ -110,9 +110,7 @@ namespace MIDALIN.GUI {
 				newButton.transform.SetParent(ItemList.transform, false);
 				newButton.transform.Find("Text").GetComponent<Text>().text = Locale._(e.Title);
 				newButton.SetActive(true);
-				// The lambda captures this copy, so each button opens its own entry.
-				var ge = e;
-				newButton.GetComponent<Button>().onClick.AddListener(() => { ClickHandle(ge); });
+				newButton.GetComponent<Button>().onClick.AddListener(() => { ClickHandle(e); });
 			}
 		}
 
@@ -128,8 +126,7 @@ namespace MIDALIN.GUI {
 				newButton.transform.SetParent(ItemList.transform, false);
 				newButton.transform.Find("Text").GetComponent<Text>().text = Locale._(e.Title);
 				newButton.SetActive(true);
-				var ge = e;
-				newButton.GetComponent<Button>().onClick.AddListener(() => { ClickHandle(ge); });
+				newButton.GetComponent<Button>().onClick.AddListener(() => { ClickHandle(e); });
 			}
 		}
 

@@ -253,11 +253,11 @@ namespace MIDALIN.Proxy
                 // shown as a debuff.
                 if (action.ToString().Contains("+"))
                 {
-                    buffBackgroundCopy = Instantiate(BuffTemplate) as GameObject;
+                    buffBackgroundCopy = Instantiate(BuffTemplate);
                 }
                 else
                 {
-                    buffBackgroundCopy = Instantiate(DebuffTemplate) as GameObject;
+                    buffBackgroundCopy = Instantiate(DebuffTemplate);
                 }
 
                 buffBackgroundCopy.SetActive(true);
@@ -272,11 +272,11 @@ namespace MIDALIN.Proxy
                 GameObject buffBackgroundCopy;
                 if (action.ToString().Contains("+"))
                 {
-                    buffBackgroundCopy = Instantiate(BuffTemplate) as GameObject;
+                    buffBackgroundCopy = Instantiate(BuffTemplate);
                 }
                 else
                 {
-                    buffBackgroundCopy = Instantiate(DebuffTemplate) as GameObject;
+                    buffBackgroundCopy = Instantiate(DebuffTemplate);
                 }
 
                 buffBackgroundCopy.SetActive(true);
