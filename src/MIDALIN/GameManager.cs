@@ -1487,7 +1487,7 @@ namespace MIDALIN
 
 				// Fraction of enemy HP left, held at 0 or above so overkill damage never turns the
 				// bar's x scale negative. The y scale stays 1.
-				float p = Mathf.Max (0, (float)fight.EnemyFought.CurrentHP / (float)fight.EnemyFought.MaxHP);
+				float p = Mathf.Max (0, (float)fight.EnemyFought.CurrentHP / fight.EnemyFought.MaxHP);
 				enemyHPBar.localScale = Vector3.right * p + Vector3.up;
 				iTween.ShakePosition (this.CameraMap.gameObject, new Vector3 (1.75f, 1.75f, 0f), 0.8f);
 				// Red edge alpha grows as HP drops, with a floor of 0.5. With HPMax 100: full HP
